@@ -284,7 +284,8 @@ public class GameControl : MonoBehaviour
         closed, 
         open,
         destroyer,
-        spaced
+        spaced,
+        mounted
     }
 
     public enum BarrelParts
@@ -293,7 +294,8 @@ public class GameControl : MonoBehaviour
         smooth,
         suppressed,
         braked,
-        autoCannon
+        autoCannon,
+        none
     }
 
     public Material blueLight;
