@@ -1,0 +1,23 @@
+// What Unity's EventTrigger does for the scroll arrows: a press and a release, each wired to a handler.
+using UnityEngine;
+using UnityEngine.Events;
+using UnityEngine.EventSystems;
+
+namespace TankMania.Run
+{
+    class PointerEvents : MonoBehaviour, IPointerDownHandler, IPointerUpHandler
+    {
+        public UnityEvent down = new UnityEvent(), up = new UnityEvent();
+
+        public void OnPointerDown(PointerEventData eventData) => down.Invoke();
+        public void OnPointerUp(PointerEventData eventData) => up.Invoke();
+
+        public static GameObject Add(GameObject g, UnityAction onDown, UnityAction onUp)
+        {
+            var p = g.AddComponent<PointerEvents>();
+            p.down.AddListener(onDown);
+            p.up.AddListener(onUp);
+            return g;
+        }
+    }
+}
