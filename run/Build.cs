@@ -42,11 +42,12 @@ namespace TankMania.Run
             return b;
         }
 
-        public static Slider Slider(string name, GameObject parent, float min, float max)
+        public static Slider Slider(string name, GameObject parent, float min, float max, float value)
         {
             var s = Go(name, parent).AddComponent<Slider>();
             s.maxValue = max;
             s.minValue = min;
+            s.value = value;
             return s;
         }
 

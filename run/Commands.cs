@@ -147,6 +147,13 @@ namespace TankMania.Run
         {
             const BindingFlags all = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.IgnoreCase;
             Type t = target.GetType();
+            if (target is System.Collections.IList list && int.TryParse(path[0], out int i))
+            {
+                Type item = t.IsArray ? t.GetElementType() : t.GetGenericArguments()[0];
+                if (path.Length > 1) SetPath(list[i], path.Skip(1).ToArray(), value);
+                else list[i] = Parse(item, value);
+                return;
+            }
             FieldInfo f = t.GetField(path[0], all);
             PropertyInfo p = f == null ? t.GetProperty(path[0], all) : null;
             if (f == null && p == null) throw new MissingMemberException(t.Name + " has no field " + path[0]);

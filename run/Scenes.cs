@@ -82,16 +82,16 @@ namespace TankMania.Run
 
             // Settings
             GameObject settings = Go("Settings Panel", menu);
-            ui.volumeSlider = Slider("Volume", settings, 0.0001f, 1);
+            ui.volumeSlider = Slider("Volume", settings, 0.0001f, 1, 1);
             ui.volumeNumber = Text("Volume Number", ui.volumeSlider.gameObject);
             ui.volumeSlider.onValueChanged.AddListener(_ => ui.SetVolume());
-            ui.sensitivitySlider = Slider("Sensitivity", settings, 0.1f, 10);
+            ui.sensitivitySlider = Slider("Sensitivity", settings, 0.1f, 10, 1);
             ui.sensitivityNumber = Text("Sensitivity Number", ui.sensitivitySlider.gameObject);
             ui.sensitivitySlider.onValueChanged.AddListener(_ => ui.SetSensitivity(ui.sensitivitySlider));
-            ui.sensitivityScopedSlider = Slider("Scoped Sensitivity", settings, 0.1f, 10);
+            ui.sensitivityScopedSlider = Slider("Scoped Sensitivity", settings, 0.1f, 10, 1);
             ui.sensitivityScopedNumber = Text("Scoped Sensitivity Number", ui.sensitivityScopedSlider.gameObject);
             ui.sensitivityScopedSlider.onValueChanged.AddListener(_ => ui.SetSensitivityScoped(ui.sensitivityScopedSlider));
-            ui.fovSlider = Slider("FOV", settings, 60, 110);
+            ui.fovSlider = Slider("FOV", settings, 60, 110, 90);
             ui.fovNumber = Text("FOV Number", ui.fovSlider.gameObject);
             ui.fovSlider.onValueChanged.AddListener(_ => ui.SetFOV(ui.fovSlider));
             ui.resolutionDropdown = Dropdown("Resolution", settings);
@@ -103,8 +103,7 @@ namespace TankMania.Run
 
             // Difficulty, beside the Tower of Turrets
             GameObject tower = Go("Tower Of Turrets Panel", menu);
-            ui.difficultySlider = Slider("Difficulty", tower, 0.1f, 4);
-            ui.difficultySlider.value = 1;
+            ui.difficultySlider = Slider("Difficulty", tower, 0.1f, 4, 1);
             ui.difficultyNumber = Text("Difficulty Number", ui.difficultySlider.gameObject);
             Text("Difficulty Value", ui.difficultySlider.gameObject).gameObject.AddComponent<SliderNumberAssign>();
             ui.difficultySlider.onValueChanged.AddListener(_ => ui.SetDifficulty());

@@ -314,6 +314,7 @@ namespace UnityEngine
                 copy.name = src.name + "(Clone)";
                 if (parent != null) copy.transform.SetParent(parent, worldStays);
                 if (setPose) { copy.transform.position = pos; copy.transform.rotation = rot; }
+                foreach (Rigidbody b in copy.GetComponentsInChildren<Rigidbody>(true)) b.pose = b.transform.rotation;
             }
             finally { suspend--; }
             Wake(copy);

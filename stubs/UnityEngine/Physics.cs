@@ -33,6 +33,9 @@ namespace UnityEngine
         public RigidbodyInterpolation interpolation { get; set; }
         public float maxAngularVelocity { get; set; } = 7;
         internal Vector3 force, torque;
+        // The body's own pose, as the physics scene has it: taken from the transform when the body is
+        // made and at each step, so a transform moved since then doesn't turn relative forces yet.
+        internal Quaternion pose;
 
         public void AddForce(Vector3 f, ForceMode mode = ForceMode.Force)
         {
@@ -45,7 +48,7 @@ namespace UnityEngine
             }
         }
         public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
-        public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(transform.rotation * f, mode);
+        public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(pose * f, mode);
         float Inertia => mass * Math.Max(1f, Physics.Radius(this) * Physics.Radius(this)) * 0.4f;
         public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
         {
@@ -57,7 +60,7 @@ namespace UnityEngine
                 default: angularVelocity += t; break;
             }
         }
-        public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => AddTorque(transform.rotation * t, mode);
+        public void AddRelativeTorque(Vector3 t, ForceMode mode = ForceMode.Force) => AddTorque(pose * t, mode);
         public void AddForceAtPosition(Vector3 f, Vector3 at, ForceMode mode = ForceMode.Force)
         {
             AddForce(f, mode);
@@ -78,7 +81,7 @@ namespace UnityEngine
         public void MoveRotation(Quaternion q) => transform.rotation = q;
         public void Sleep() { velocity = angularVelocity = Vector3.zero; }
         public void WakeUp() { }
-        internal override void OnAttach() => Physics.bodies.Add(this);
+        internal override void OnAttach() { Physics.bodies.Add(this); pose = transform.rotation; }
     }
 
     public class Collider : Component
@@ -270,6 +273,7 @@ namespace UnityEngine
         {
             foreach (Rigidbody b in bodies.ToArray())
             {
+                if (b) b.pose = b.transform.rotation;
                 if (!Live(b) || b.isKinematic) { if (b) b.force = b.torque = Vector3.zero; continue; }
                 Wheels(b, dt);
                 Vector3 v = b.velocity + b.force / b.mass * dt + (b.useGravity ? gravity * dt : Vector3.zero);
@@ -292,29 +296,38 @@ namespace UnityEngine
             Contacts();
         }
 
+        // Grounded wheels push along their forward (turned by steerAngle), brake, hold the body against
+        // sliding sideways and keep it level; off-centre forces only turn it about its up axis.
         static void Wheels(Rigidbody b, float dt)
         {
+            var grounded = new List<(WheelCollider wheel, WheelHit hit)>();
             foreach (WheelCollider wc in OwnColliders(b).OfType<WheelCollider>().ToArray())
             {
-                if (!wc.GetGroundHit(out WheelHit hit)) { wc.rpm = 0; continue; }
-                Vector3 fwd = wc.transform.rotation * Quaternion.Euler(0, wc.steerAngle, 0) * Vector3.forward;
-                Vector3 side = Vector3.Cross(Vector3.up, fwd).normalized;
-                fwd = Vector3.ProjectOnPlane(fwd, hit.normal).normalized;
+                if (wc.GetGroundHit(out WheelHit hit)) grounded.Add((wc, hit));
+                else wc.rpm = 0;
+            }
+            if (grounded.Count == 0) return;
+            Vector3 up = b.transform.up;
+            foreach (var (wc, hit) in grounded)
+            {
+                Vector3 fwd = Vector3.ProjectOnPlane(wc.transform.rotation * Quaternion.Euler(0, wc.steerAngle, 0) * Vector3.forward, hit.normal).normalized;
+                Vector3 side = Vector3.Cross(hit.normal, fwd).normalized;
                 float r = Math.Max(0.01f, wc.WorldRadius);
-                Vector3 at = wc.Center;
-                Vector3 pointVel = b.velocity + Vector3.Cross(b.angularVelocity, at - b.worldCenterOfMass);
-                b.AddForceAtPosition(fwd * (wc.motorTorque / r), at);
-                float along = Vector3.Dot(pointVel, fwd);
+                float along = Vector3.Dot(b.velocity, fwd);
+                Vector3 f = fwd * (wc.motorTorque / r);
                 if (wc.brakeTorque > 0 && Math.Abs(along) > 1e-4f)
-                {
-                    float stop = Math.Min(wc.brakeTorque / r, Math.Abs(along) * b.mass / dt / 4);
-                    b.AddForceAtPosition(-fwd * Math.Sign(along) * stop, at);
-                }
-                float slide = Vector3.Dot(pointVel, side);
-                b.AddForceAtPosition(-side * slide * b.mass / dt / 4, at);
+                    f -= fwd * Math.Sign(along) * Math.Min(wc.brakeTorque / r, Math.Abs(along) * b.mass / dt / grounded.Count);
+                f -= side * Vector3.Dot(b.velocity, side) * b.mass / dt / grounded.Count;
+                b.AddForce(f);
+                b.AddTorque(up * Vector3.Dot(Vector3.Cross(wc.Center - b.worldCenterOfMass, f), up));
                 wc.rpm = along / (2 * Mathf.PI * r) * 60;
                 wc.spin = (wc.spin + along / r * Mathf.Rad2Deg * dt) % 360;
             }
+            float yaw = Vector3.Dot(b.angularVelocity, up) / (1 + 6 * dt);
+            b.angularVelocity = up * yaw;
+            Vector3 normal = grounded[0].hit.normal;
+            float tilt = Vector3.Angle(up, normal);
+            if (tilt > 0.01f && tilt < 90) b.transform.rotation = Quaternion.AngleAxis(tilt * Math.Min(1, 10 * dt), Vector3.Cross(up, normal)) * b.transform.rotation;
         }
 
         static Rigidbody Body(Collider c) => c.attachedRigidbody;
