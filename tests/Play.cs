@@ -47,6 +47,10 @@ namespace TankMania.Tests
 
         protected static SaveInfo Save => GameControl.gc.GetComponent<SaveInfo>();
 
+        /// <summary>The text an active object called name shows.</summary>
+        protected static string Text(string name) =>
+            UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().First(t => t.name == name).text;
+
         public void Dispose()
         {
             Environment.SetEnvironmentVariable(PlayerPrefs.FileVariable, null);

@@ -84,9 +84,18 @@ namespace UnityEngine
         internal override void OnAttach() { Physics.bodies.Add(this); pose = transform.rotation; }
     }
 
+    public class PhysicMaterial : Object
+    {
+        public float bounciness { get; set; }
+        public float dynamicFriction { get; set; } = 0.6f;
+        public float staticFriction { get; set; } = 0.6f;
+    }
+
     public class Collider : Component
     {
         bool on = true;
+        public PhysicMaterial sharedMaterial { get; set; }
+        public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
         public bool enabled { get => on; set => on = value; }
         public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
@@ -343,9 +352,11 @@ namespace UnityEngine
                     Rigidbody ra = Body(a), rc = Body(c);
                     if (ra == null && rc == null || ra == (object)rc || ignored.Contains((a, c))) continue;
                     if (a is TerrainCollider && c is TerrainCollider) continue;
+                    if ((a is WheelCollider || c is WheelCollider) && !(a is TerrainCollider || c is TerrainCollider)) continue;
                     if (!Touch(a, c, out Vector3 point, out Vector3 normal, out float depth)) continue;
                     now.Add((a, c));
-                    Resolve(ra, rc, normal, depth, a is WheelCollider || c is WheelCollider);
+                    float bounce = Math.Max(a.sharedMaterial?.bounciness ?? 0, c.sharedMaterial?.bounciness ?? 0);
+                    Resolve(ra, rc, normal, depth, bounce);
                 }
             foreach (var p in now)
                 Notify(p.Item1, p.Item2, touching.Contains(p) ? "OnCollisionStay" : "OnCollisionEnter");
@@ -377,9 +388,11 @@ namespace UnityEngine
             return depth > -0.01f;
         }
 
-        static void Resolve(Rigidbody ra, Rigidbody rc, Vector3 n, float depth, bool wheel)
+        static bool Movable(Rigidbody b) => b && !b.isKinematic && (b.constraints & RigidbodyConstraints.FreezePosition) != RigidbodyConstraints.FreezePosition;
+
+        static void Resolve(Rigidbody ra, Rigidbody rc, Vector3 n, float depth, float bounce)
         {
-            bool ma = ra && !ra.isKinematic, mc = rc && !rc.isKinematic;
+            bool ma = Movable(ra), mc = Movable(rc);
             if (!ma && !mc) return;
             float wa = ma ? (mc ? rc.mass / (ra.mass + rc.mass) : 1) : 0, wc = 1 - (ma ? wa : 0);
             if (!mc) wc = 0;
@@ -391,11 +404,16 @@ namespace UnityEngine
             Vector3 va = ma ? ra.velocity : Vector3.zero, vc = mc ? rc.velocity : Vector3.zero;
             float closing = Vector3.Dot(vc - va, n);
             if (closing >= 0) return;
-            if (ma) ra.velocity += n * closing * wa;
-            if (mc) rc.velocity -= n * closing * wc;
-            if (wheel) return;
-            // resting friction on the ground
-            if (!rc && ma && n.y < -0.5f) ra.velocity = new Vector3(ra.velocity.x * 0.98f, ra.velocity.y, ra.velocity.z * 0.98f);
+            if (ma) ra.velocity = Friction(ra.velocity + n * closing * wa * (1 + bounce), n);
+            if (mc) rc.velocity = Friction(rc.velocity - n * closing * wc * (1 + bounce), n);
+        }
+
+        // Sliding along a contact loses speed as on rough ground
+        static Vector3 Friction(Vector3 v, Vector3 n)
+        {
+            Vector3 along = Vector3.ProjectOnPlane(v, n);
+            float slow = 0.6f * 9.81f * Time.fixedDeltaTime, speed = along.magnitude;
+            return v - (speed <= slow ? along : along / speed * slow);
         }
 
         static void Notify(Collider a, Collider c, string message)
@@ -431,7 +449,7 @@ namespace UnityEngine
             bool found = false;
             foreach (Collider c in colliders.ToArray())
             {
-                if (!Live(c) || c.isTrigger || c == (object)skip || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (!Live(c) || c.isTrigger || c is WheelCollider || c == (object)skip || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 if (skip != null && c.attachedRigidbody != null && c.attachedRigidbody == (object)skip.attachedRigidbody) continue;
                 float t; Vector3 normal;
                 if (c is TerrainCollider tc)
