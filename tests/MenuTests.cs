@@ -147,7 +147,7 @@ namespace TankMania.Tests
 
             Do("set Turret Closed");
             Assert.Equal("1,0,0,0", PlayerPrefs.GetString("turretsEquipped"));
-            Assert.False(Find<Button>("Purchase").gameObject.activeSelf);
+            Assert.False(Find<LoadoutHandler>().purchaseText.transform.parent.gameObject.activeSelf);
         }
 
         [Fact]
