@@ -49,7 +49,7 @@ namespace TankMania.Run
                 w.xpRequired = 1000; w.sinesRequired = 5; w.damage = 5; w.canExplode = false; w.onHitStick = true; w.lifeTime = 4; w.startLifeTimeOnStick = true; w.explodeOnExpire = false;
                 var s = w.gameObject.AddComponent<CallWeaponStrike>();
                 s.calledProjectiles = new List<GameObject> { strikeShell };
-                s.startDelay = 1; s.projectiles = 3; s.volleys = 2; s.volleyDelay = 0.5f; s.dispersion = 5;
+                s.startDelay = 1; s.projectiles = 3; s.volleys = 2; s.volleyDelay = 0.5f; s.dispersion = 1;
             }));
             Player(Weapon("[002-1-] Seeker", "Seeker", w => { w.description = "Turns towards the nearest enemy."; w.levelRequired = 3; w.damage = 30; w.tracking = true; w.trackingRange = 80; w.trackingInaccuracy = 2; }));
             Player(Weapon("[002-2-] Shrapnel Mine", "Shrapnel Mine", w => { w.description = "Goes off near an enemy, throwing bomblets and pellets."; w.levelRequired = 3; w.xpRequired = 100; w.damage = 20; w.proximityExplode = true; w.explosionSize = 6; w.onExplodeSplit = true; w.specificSplits = true; w.splitObjects = new List<GameObject> { bomblet, pellet }; w.splitObjectCounts = new List<int> { 2, 3 }; }));

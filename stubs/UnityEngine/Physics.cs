@@ -354,9 +354,10 @@ namespace UnityEngine
                     if (a is TerrainCollider && c is TerrainCollider) continue;
                     if ((a is WheelCollider || c is WheelCollider) && !(a is TerrainCollider || c is TerrainCollider)) continue;
                     if (!Touch(a, c, out Vector3 point, out Vector3 normal, out float depth)) continue;
-                    now.Add((a, c));
+                    // a wheel holds its body up without the collision messages of a solid contact
+                    if (!(a is WheelCollider || c is WheelCollider)) now.Add((a, c));
                     float bounce = Math.Max(a.sharedMaterial?.bounciness ?? 0, c.sharedMaterial?.bounciness ?? 0);
-                    Resolve(ra, rc, normal, depth, bounce);
+                    Resolve(ra, rc, normal, depth, bounce, !(a is WheelCollider || c is WheelCollider));
                 }
             foreach (var p in now)
                 Notify(p.Item1, p.Item2, touching.Contains(p) ? "OnCollisionStay" : "OnCollisionEnter");
@@ -390,7 +391,7 @@ namespace UnityEngine
 
         static bool Movable(Rigidbody b) => b && !b.isKinematic && (b.constraints & RigidbodyConstraints.FreezePosition) != RigidbodyConstraints.FreezePosition;
 
-        static void Resolve(Rigidbody ra, Rigidbody rc, Vector3 n, float depth, float bounce)
+        static void Resolve(Rigidbody ra, Rigidbody rc, Vector3 n, float depth, float bounce, bool friction)
         {
             bool ma = Movable(ra), mc = Movable(rc);
             if (!ma && !mc) return;
@@ -404,13 +405,14 @@ namespace UnityEngine
             Vector3 va = ma ? ra.velocity : Vector3.zero, vc = mc ? rc.velocity : Vector3.zero;
             float closing = Vector3.Dot(vc - va, n);
             if (closing >= 0) return;
-            if (ma) ra.velocity = Friction(ra.velocity + n * closing * wa * (1 + bounce), n);
-            if (mc) rc.velocity = Friction(rc.velocity - n * closing * wc * (1 + bounce), n);
+            if (ma) ra.velocity = Friction(ra.velocity + n * closing * wa * (1 + bounce), n, friction);
+            if (mc) rc.velocity = Friction(rc.velocity - n * closing * wc * (1 + bounce), n, friction);
         }
 
         // Sliding along a contact loses speed as on rough ground
-        static Vector3 Friction(Vector3 v, Vector3 n)
+        static Vector3 Friction(Vector3 v, Vector3 n, bool on)
         {
+            if (!on) return v;
             Vector3 along = Vector3.ProjectOnPlane(v, n);
             float slow = 0.6f * 9.81f * Time.fixedDeltaTime, speed = along.magnitude;
             return v - (speed <= slow ? along : along / speed * slow);
