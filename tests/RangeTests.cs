@@ -219,5 +219,246 @@ namespace TankMania.Tests
             Assert.Empty(Engine.Errors);
             Assert.Empty(Object.FindObjectsOfType<WeaponBasic>());
         }
+    
+        [Fact]
+        public void XPGoesToTheWeaponsTreeOutsideTheFiringRangeOnly()
+        {
+            Initialization target = TargetAhead(30);
+            Do("wait 5");
+            Fire("[002-1-]");
+            Do("wait 3");
+            Assert.True(target.healthCurrent < 1000);
+            Assert.Equal(new[] { 0, 0 }, Save.treeXP);
+
+            GameControl.gc.gameMode = GameControl.GameModes.TowerOfTurrets;
+            Do("wait 2");
+            Fire("[002-1-]");
+            Do("wait 3");
+            Assert.Equal(0, Save.treeXP[0]);
+            Assert.True(Save.treeXP[1] > 0);
+        }
+
+        [Fact]
+        public void BouncesStickingTeleportsAndDebuffsEachDoTheirPart()
+        {
+            Initialization target = TargetAhead(25);
+            Do("wait 5");
+            Fire("[001-2-]");
+            Do("wait 0.4");
+            WeaponBasic bouncer = Find<WeaponBasic>();
+            Assert.True(bouncer.bounceNumber < 2 && bouncer.damage > 25);
+            Do("wait 8");
+
+            Fire("[001-4-]");
+            Do("wait 0.8");
+            WeaponBasic sticky = Find<WeaponBasic>();
+            Assert.Equal("Sticky Parent", sticky.transform.parent.name);
+            Assert.Same(target.transform, sticky.transform.parent.parent);
+            Assert.Null(sticky.GetComponent<Rigidbody>());
+            int health = target.healthCurrent;
+            Do("wait 2");
+            Assert.True(target.healthCurrent < health);
+
+            Do("wait 4");
+            Fire("[002-3-]");
+            Do("wait 2");
+            Assert.NotEqual(new Vector3(0, 3, 25), target.transform.position);
+        }
+
+        [Fact]
+        public void ArmorBlocksAndWearsAndDamageNumbersRise()
+        {
+            Initialization target = TargetAhead(30, 1000, 100, 0.5f);
+            target.GetComponent<Deaths>().DamageTank(40);
+            Assert.Equal((980, 60), (target.healthCurrent, target.armor));
+            Assert.Equal(2, Object.FindObjectsOfType<DamageNumber>().Length);
+            target.GetComponent<Deaths>().DamageTank(100);
+            Assert.Equal((930, 0), (target.healthCurrent, target.armor));
+            target.GetComponent<Deaths>().DamageTank(100, true, true);
+            Assert.Equal(830, target.healthCurrent);
+            Do("wait 3");
+            Assert.Empty(Object.FindObjectsOfType<DamageNumber>());
+
+            tank.GetComponent<Deaths>().RepairArmor(30);
+            Assert.Equal(130, tank.armor);
+        }
+
+        [Fact]
+        public void LowHealthSmokesBurnsAndWarns()
+        {
+            var deaths = tank.GetComponent<Deaths>();
+            deaths.DamageTank(200);
+            Do("wait 0.1");
+            Assert.True(tank.audioController.IsPlaying("warning_25"));
+            deaths.DamageTank(100);
+            Do("wait 0.1");
+            Assert.True(tank.audioController.IsPlaying("warning_50") && !tank.smokeEngine.isPlaying);
+            deaths.DamageTank(90);
+            Do("wait 0.1");
+            Assert.True(tank.smokeEngine.isPlaying && !tank.fireEngine.isPlaying);
+            deaths.DamageTank(70);
+            Do("wait 0.1");
+            Assert.True(tank.audioController.IsPlaying("warning_75") && tank.fireEngine.isPlaying && tank.audioController.IsPlaying("fire_burn"));
+            deaths.DamageTank(-400, true, true);
+            Do("wait 0.1");
+            Assert.False(tank.smokeEngine.isPlaying || tank.fireEngine.isPlaying || tank.audioController.IsPlaying("fire_burn"));
+        }
+
+        [Fact]
+        public void ASmallFinalHitKillsNormallyAndABigOneBlowsTheTankApart()
+        {
+            GameControl.gc.SpawnTank(new Vector3(30, 0, 30), Vector3.zero, false, 12211);
+            GameControl.gc.SpawnTank(new Vector3(-30, 0, 30), Vector3.zero, false, 12211);
+            Do("wait 0.1");
+            Initialization[] enemies = Object.FindObjectsOfType<Initialization>().Where(u => u.name == "Tank" && !u.isPlayer).ToArray();
+            enemies[0].healthCurrent = 10;
+            enemies[0].GetComponent<Deaths>().DamageTank(20);
+            Assert.True(enemies[0].isDead && !enemies[0].GetComponent<Shooting>().enabled);
+            Assert.NotNull(enemies[0].turretObject.GetComponent<Rigidbody>());
+            Assert.Null(enemies[0].armorObjects[0].transform.GetChild(0).GetComponent<Rigidbody>());
+            Assert.Equal(GameControl.gc.dead, enemies[0].GetComponent<Renderer>().sharedMaterials[0]);
+            Assert.Equal(50, enemies[0].fireball.emitted);
+
+            GameObject plate = enemies[1].armorObjects[0].transform.GetChild(0).gameObject;
+            enemies[1].GetComponent<Deaths>().DamageTank(enemies[1].healthMax + 400);
+            Assert.True(enemies[1].isDead);
+            Assert.Same(enemies[1].transform, plate.transform.parent);
+            Assert.NotNull(plate.GetComponent<Rigidbody>());
+            Assert.Equal("Projectile", plate.tag);
+            Assert.True(plate.GetComponent<MeshCollider>().enabled);
+            Assert.True(enemies[1].audioController.IsPlaying("death_extreme"));
+        }
+
+        [Fact]
+        public void TargetsAppearMoveDieByTheirTypeAndComeBack()
+        {
+            Do("wait 5.2");
+            RangeTarget[] targets = Object.FindObjectsOfType<RangeTarget>();
+            Assert.Equal(7, targets.Length);
+            Assert.Equal(7, GameControl.gc.rangeTargetList.Count);
+            RangeTarget mover = targets.Single(t => t.horizontalDistance == 25);
+            float x = mover.transform.position.x;
+            Do("wait 0.5");
+            Assert.NotEqual(x, mover.transform.position.x);
+            Assert.EndsWith("tm", mover.GetComponent<Initialization>().usernameDisplay.GetComponent<TMPro.TextMeshPro>().text);
+
+            RangeTarget still = targets.First(t => t.deathType == RangeTarget.DeathType.TurnDead && t.health == 100);
+            still.GetComponent<Deaths>().DamageTank(500);
+            Assert.Equal(GameControl.gc.dead, still.transform.Find("Target Outer").GetComponent<Renderer>().material);
+            mover.GetComponent<Deaths>().DamageTank(500);
+            Assert.Equal(RigidbodyConstraints.None, mover.GetComponent<Rigidbody>().constraints);
+            Do("wait 1");
+            Assert.True(mover.transform.position.y < 9);
+
+            Initialization zeroG = TargetAhead(30, 10, 0, 0, RangeTarget.DeathType.ZeroG, 1);
+            Initialization deleted = TargetAhead(40, 10, 0, 0, RangeTarget.DeathType.Delete, 0);
+            zeroG.GetComponent<Deaths>().DamageTank(50);
+            deleted.GetComponent<Deaths>().DamageTank(50);
+            Assert.False(zeroG.GetComponent<Rigidbody>().useGravity);
+            Do("wait 0.1");
+            Assert.True(deleted == null);
+
+            Do("wait 5");
+            Assert.Equal(7 + 1, Object.FindObjectsOfType<RangeTarget>().Length);
+            Assert.True(still == null);
+            Initialization back = Object.FindObjectsOfType<RangeTarget>().Single(t => t.transform.position == new Vector3(-100, 3, -100)).GetComponent<Initialization>();
+            Assert.Equal((100, false), (back.healthCurrent, back.isDead));
+        }
+
+        [Fact]
+        public void TheInventoryOpensInBothModesAndChoosesAWeapon()
+        {
+            Shooting shooting = tank.GetComponent<Shooting>();
+            Inventory inventory = tank.GetComponent<Inventory>();
+            Input.SetKey(KeyCode.I, true);
+            Do("wait 0.1");
+            Assert.True(inventory.open && tank.inventoryOpen && inventory.inventoryScreen.activeSelf);
+            Assert.Equal(10, Object.FindObjectsOfType<InventoryWeapon>().Length);
+            Assert.Equal(new[] { 5, 5, 4, 4, 3, 3, 2, 2, 1, 1 }, inventory.inventoryList.GetChild(0).GetComponentsInChildren<InventoryWeapon>().Select(w => GameControl.FindWeaponTier(w.weaponNumber)));
+            inventory.hoverSelection = GameControl.FindWeaponNumber("[001-3-]");
+            Input.SetKey(KeyCode.I, false);
+            Do("wait 0.1");
+            Assert.False(inventory.open || inventory.inventoryScreen.activeSelf);
+            Assert.Equal(GameControl.FindWeaponNumber("[001-3-]"), shooting.weapon);
+
+            PlayerPrefs.SetString("Inventory Preference", "Press and Click");
+            Do("press I", "wait 0.1");
+            Assert.True(inventory.open);
+            Do("rclick Seeker");
+            Assert.Equal("Seeker", inventory.weaponInfo.GetComponent<WeaponInfo>().weaponName.text);
+            Assert.True(inventory.weaponInfo.activeSelf);
+            Do("click Seeker");
+            Assert.False(inventory.open);
+            Assert.Equal(GameControl.FindWeaponNumber("[002-1-]"), shooting.weapon);
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+        }
+
+        [Fact]
+        public void TheHudShowsTheTanksStateAndOtherUnitsShowTheirsOverhead()
+        {
+            GameControl.gc.SpawnTank(new Vector3(20, 0, 20), Vector3.zero, false, 12211);
+            tank.GetComponent<Shooting>().weapon = GameControl.FindWeaponNumber("[001-5-]");
+            tank.GetComponent<Deaths>().DamageTank(50);
+            Do("wait 5", "press W 1");
+            string screen = Show();
+            Assert.Contains("[Health] 450/500", screen);
+            Assert.Contains("[Armor] 100 ~ 0%", screen);
+            Assert.Contains("[Weapon] Artillery Flare", screen);
+            Assert.Matches(@"\[Speed\] [1-9]\d* / 30tm", screen);
+            Assert.Equal(Color.HSVToRGB(0.15f, 1, 1), tank.weaponFrame.GetComponent<UnityEngine.UI.Image>().color);
+            Assert.Equal(1, tank.reloadBar.GetComponent<UnityEngine.UI.Image>().fillAmount);
+            Assert.Contains("[Health] 575/575", screen);
+
+            Input.SetKey(KeyCode.Mouse0, true);
+            Do("wait 0.5");
+            Assert.Equal(0.5f, tank.powerBar.GetComponent<UnityEngine.UI.Image>().fillAmount, 1);
+            Input.SetKey(KeyCode.Mouse0, false);
+            Do("wait 1");
+            Assert.InRange(tank.reloadBar.GetComponent<UnityEngine.UI.Image>().fillAmount, 0.1f, 0.3f);
+
+            Do("mouse 1", "look 450 0", "wait 0.1");
+            Assert.NotEqual(0, tank.aimTurretDirection.transform.eulerAngles.z);
+        }
+
+        [Fact]
+        public void PausingStopsTheGameAndTheMenuBanksWhatWasEarned()
+        {
+            Do("press Escape");
+            Assert.True(tank.paused);
+            Assert.Equal(CursorLockMode.None, Cursor.lockState);
+            Do("look 450 0", "wait 1");
+            Assert.Equal(0, tank.turretObject.transform.localEulerAngles.y, 1);
+            Do("click Resume");
+            Assert.False(tank.paused);
+            Assert.Equal(CursorLockMode.Locked, Cursor.lockState);
+
+            Save.xpEarned = 120;
+            Save.sinesEarned = 3;
+            Do("press Escape", "click \"Main Menu\"", "wait 0.1");
+            Assert.Equal("Main Menu", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Assert.Equal((120, 3, 0, 0, 2), (Save.totalXP, Save.sines, Save.xpEarned, Save.sinesEarned, Save.level));
+            Assert.Equal(120, PlayerPrefs.GetInt("totalXP"));
+        }
+
+        [Fact]
+        public void SoundsPlayStopAndChangePitch()
+        {
+            AudioController ambience = GameObject.Find("Ambience").GetComponentInChildren<AudioController>();
+            Assert.True(ambience.IsPlaying("forest"));
+            Assert.True(tank.audioController.IsPlaying("engine_start"));
+            Do("wait 2");
+            Assert.False(tank.audioController.IsPlaying("engine_start"));
+            Assert.True(tank.audioController.IsPlaying("engine_idle"));
+
+            ambience.PlaySound("tot_ding", false);
+            Sound ding = ambience.sounds.Single(x => x.name == "tot_ding");
+            Assert.True(ding.source.isPlaying);
+            ambience.ChangePitch("tot_ding", 2);
+            Assert.Equal(2, ding.source.pitch);
+            Do("wait 0.6");
+            Assert.False(ambience.IsPlaying("tot_ding"));
+            ambience.StopSound("forest");
+            Assert.False(ambience.IsPlaying("forest"));
+        }
     }
 }

@@ -20,6 +20,7 @@ namespace UnityEngine
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
+            if (p != null && p.IsChildOf(this)) { Debug.LogError("Can't make " + name + " a child of itself"); return; }
             Vector3 pos = position; Quaternion rot = rotation; Vector3 scale = lossyScale;
             parentT?.children.Remove(this);
             parentT = p;
