@@ -156,6 +156,12 @@ namespace TankMania.Run
             }
             FieldInfo f = t.GetField(path[0], all);
             PropertyInfo p = f == null ? t.GetProperty(path[0], all) : null;
+            MethodInfo m = f == null && p == null && path.Length == 1 ? t.GetMethods().FirstOrDefault(x => string.Equals(x.Name, path[0], StringComparison.OrdinalIgnoreCase) && x.GetParameters().Length == 1) : null;
+            if (m != null)
+            {
+                m.Invoke(target, new[] { Parse(m.GetParameters()[0].ParameterType, value) });
+                return;
+            }
             if (f == null && p == null) throw new MissingMemberException(t.Name + " has no field " + path[0]);
             Type type = f?.FieldType ?? p.PropertyType;
             object v;

@@ -202,6 +202,12 @@ namespace TankMania.Run
         {
             Ground();
             Go("Firing Range Control").AddComponent<FiringRangeControl>();
+            var spawner = Go("Editor Spawner").AddComponent<EditorSpawner>();
+            spawner.tankSpawner = new EditorSpawner.TankSpawner { layout = 11111 };
+            spawner.turretSpawner = new EditorSpawner.TurretSpawner();
+            spawner.healthDispenserSpawner = new EditorSpawner.HealthDispenserSpawner();
+            spawner.supplyCrateSpawner = new EditorSpawner.SupplyCrateSpawner();
+            spawner.rangeTargetSpawner = new EditorSpawner.RangeTargetSpawner();
             Assets.AddAudio(Go("Ambience")).gameObject.AddComponent<SceneSounds>().scene = 1;
             PlayerTank(0, 1.3f, 0);
         }

@@ -62,7 +62,7 @@ namespace TankMania.Run
                 w.hitWithoutYAxis = true; w.hitWithoutYSpeed = 50; w.onApex = true; w.apexSplit = true;
                 w.apexShootSplitObjects = new List<GameObject> { bomblet }; w.apexShootSplitCount = 3;
             }));
-            Engine.RegisterResource("AIWeapons", Weapon("[AI-1-] Turret Shell", "Turret Shell", w => { w.damage = 15; w.explosionSize = 2; w.speed = 80; }));
+            Engine.RegisterResource("AIWeapons", Weapon("[AI-1-] Turret Shell", "Turret Shell", w => { w.damage = 15; w.explosionSize = 2; w.speed = 80; w.gravityModifier = 0; }));
         }
     }
 }

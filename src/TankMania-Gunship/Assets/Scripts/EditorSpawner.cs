@@ -86,7 +86,7 @@ public class EditorSpawner : MonoBehaviour
         if (healthDispenserSpawner.spawnHealthDispenser == true)
         {
             healthDispenserSpawner.spawnHealthDispenser = false;
-            GameControl.gc.SpawnHealthDispenser(healthDispenserSpawner.position, healthDispenserSpawner.rotation, healthDispenserSpawner.health, healthDispenserSpawner.fluid, healthDispenserSpawner.friendly, healthDispenserSpawner.refillTime, healthDispenserSpawner.dispenseRate, healthDispenserSpawner.range, 10f);
+            GameControl.gc.SpawnHealthDispenser(healthDispenserSpawner.position, healthDispenserSpawner.rotation, healthDispenserSpawner.health, healthDispenserSpawner.fluid, healthDispenserSpawner.friendly, 1f, healthDispenserSpawner.refillTime, healthDispenserSpawner.dispenseRate, healthDispenserSpawner.range);
         }
 
         if (supplyCrateSpawner.spawnSupplyCrate == true)
@@ -98,7 +98,7 @@ public class EditorSpawner : MonoBehaviour
         if (rangeTargetSpawner.spawnRangeTarget == true)
         {
             rangeTargetSpawner.spawnRangeTarget = false;
-            GameControl.gc.ReplaceTarget(null, rangeTargetSpawner.position, Quaternion.Euler(rangeTargetSpawner.rotation), rangeTargetSpawner.deathType, rangeTargetSpawner.health, rangeTargetSpawner.armor, rangeTargetSpawner.armorP, rangeTargetSpawner.respawnDelay, rangeTargetSpawner.tHorizDistance, rangeTargetSpawner.tVertDistance, rangeTargetSpawner.tMoveSpeed);
+            GameControl.gc.StartCoroutine(GameControl.gc.ReplaceTarget(null, rangeTargetSpawner.position, Quaternion.Euler(rangeTargetSpawner.rotation), rangeTargetSpawner.deathType, rangeTargetSpawner.health, rangeTargetSpawner.armor, rangeTargetSpawner.armorP, rangeTargetSpawner.respawnDelay, rangeTargetSpawner.tHorizDistance, rangeTargetSpawner.tVertDistance, rangeTargetSpawner.tMoveSpeed));
         }
     }
 }
