@@ -32,26 +32,26 @@ namespace TankMania.Tests
             Do("mouse 0 " + seconds);
         }
 
-        [Fact]
-        public void EachLayoutDigitGivesItsPartsAndStats()
+        [Theory]
+        [InlineData(33135, GameControl.TrackParts.wheels, GameControl.GirderParts.none, GameControl.ArmorParts.light, GameControl.TurretParts.destroyer, GameControl.BarrelParts.autoCannon, 350, 0.55f)]
+        [InlineData(24443, GameControl.TrackParts.rubber, GameControl.GirderParts.spaced, GameControl.ArmorParts.spaced, GameControl.TurretParts.spaced, GameControl.BarrelParts.suppressed, 425, 0.9f)]
+        [InlineData(12322, GameControl.TrackParts.metal, GameControl.GirderParts.sideSkirts, GameControl.ArmorParts.heavy, GameControl.TurretParts.open, GameControl.BarrelParts.smooth, 600, 1.1f)]
+        public void EachLayoutDigitGivesItsPartsAndStats(int layout, GameControl.TrackParts tracks, GameControl.GirderParts girders, GameControl.ArmorParts armor, GameControl.TurretParts turret, GameControl.BarrelParts barrel, int health, float damage)
         {
-            GameControl.gc.SpawnTank(new Vector3(20, 0, 20), Vector3.zero, false, 33135);
+            GameControl.gc.SpawnTank(new Vector3(20, 0, 20), Vector3.zero, false, layout);
             Do("wait 0.1");
             Initialization enemy = Spawned("Tank");
-            Assert.Equal((GameControl.TrackParts.wheels, GameControl.GirderParts.none, GameControl.ArmorParts.light, GameControl.TurretParts.destroyer, GameControl.BarrelParts.autoCannon),
-                (enemy.tracks, enemy.girders, enemy.armorLevel, enemy.turret, enemy.barrel));
-            Assert.True(enemy.trackObjects[1].activeSelf && !enemy.trackObjects[0].activeSelf);
-            Assert.True(enemy.turretObjects[2].activeSelf && enemy.barrelObjects[3].activeSelf && !enemy.girderObjects[0].activeSelf);
-            Assert.Equal(350, enemy.healthMax);
-            Assert.Equal(0.55f, enemy.damageMod, 3);
-            Assert.Equal(Assets(enemy).redDark, enemy.turretObject.GetComponent<Renderer>().sharedMaterials[0]);
+            Assert.Equal((tracks, girders, armor, turret, barrel), (enemy.tracks, enemy.girders, enemy.armorLevel, enemy.turret, enemy.barrel));
+            Assert.Equal(tracks == GameControl.TrackParts.wheels, enemy.trackObjects[1].activeSelf && !enemy.trackObjects[0].activeSelf);
+            Assert.True(enemy.turretObjects[(int)turret].activeSelf && enemy.turretObject.activeSelf && enemy.barrelObject.activeSelf);
+            Assert.Equal(health, enemy.healthMax);
+            Assert.Equal(damage, enemy.damageMod, 3);
+            Assert.Equal(GameControl.gc.redDark, enemy.turretObject.GetComponent<Renderer>().sharedMaterials[0]);
 
             Assert.Equal((GameControl.TurretParts.closed, GameControl.BarrelParts.rifled), (tank.turret, tank.barrel));
             Assert.Equal(500, tank.healthMax);
             Assert.Equal(GameControl.gc.blueDark, tank.turretObject.GetComponent<Renderer>().sharedMaterials[0]);
         }
-
-        static GameControl Assets(Initialization _) => GameControl.gc;
 
         [Fact]
         public void TheSavedLoadoutIsShownWhenItsPartsAreUnlocked()

@@ -58,6 +58,24 @@ namespace TankMania.Tests
         }
 
         [Fact]
+        public void AmmunitionRunsOutThenTheNextWeaponIsChosenAndShotsBringResupplies()
+        {
+            Inventory inventory = player.GetComponent<Inventory>();
+            Shooting shooting = player.GetComponent<Shooting>();
+            int shell = GameControl.FindWeaponNumber("[001-1-]"), seeker = GameControl.FindWeaponNumber("[002-1-]");
+            Assert.Equal(15, inventory.WeaponCount[shell]);
+            inventory.WeaponCount[shell] = 1;
+            inventory.WeaponCount[seeker] = 2;
+            shooting.weapon = shell;
+            player.shotsUntilResupply = 1;
+            Do("wait 5", "look 0 -300", "mouse 0 0.5", "wait 0.1");
+            Assert.Equal(seeker, shooting.weapon);
+            Assert.Equal(12, inventory.WeaponCount.Sum());
+            Assert.Equal(10, player.shotsUntilResupply);
+            Assert.Contains("[Ammunition] x" + inventory.WeaponCount[seeker], Show());
+        }
+
+        [Fact]
         public void EachTurretTypeGetsItsStatsScaledByTheDifficulty()
         {
             foreach (AIHandler.TurretType type in new[] { AIHandler.TurretType.Sniper, AIHandler.TurretType.Heavy })
