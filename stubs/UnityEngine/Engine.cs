@@ -87,9 +87,7 @@ namespace UnityEngine
             Input.BeginFrame();
             Time.frameCount++;
             Time.deltaTime = FrameTime * Time.timeScale;
-            Time.unscaledDeltaTime = FrameTime;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += FrameTime;
             DestroyTimed();
             CallStarts();
             fixedAccumulator += Time.deltaTime;
@@ -203,12 +201,6 @@ namespace UnityEngine
             return c;
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines)
-                if (c.owner == (object)owner && (routine == null || c.root == routine)) c.done = true;
-        }
-
         static void Advance(Coroutine c)
         {
             while (true)
@@ -243,7 +235,6 @@ namespace UnityEngine
                     case WaitForEndOfFrame _: ready = endOfFrame; break;
                     case WaitForSeconds _: ready = !endOfFrame && Time.time >= c.resumeAt - 1e-5f; break;
                     case WaitUntil u: ready = !endOfFrame && Safe(u.predicate); break;
-                    case WaitWhile u: ready = !endOfFrame && !Safe(u.predicate); break;
                     case Coroutine other: ready = !endOfFrame && other.done; break;
                     default: ready = !endOfFrame && Time.frameCount > c.resumeAt; break;
                 }

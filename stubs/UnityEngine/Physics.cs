@@ -15,9 +15,6 @@ namespace UnityEngine
         FreezePosition = 14, FreezeRotation = 112, FreezeAll = 126
     }
 
-    public enum CollisionDetectionMode { Discrete, Continuous, ContinuousDynamic, ContinuousSpeculative }
-    public enum RigidbodyInterpolation { None, Interpolate, Extrapolate }
-
     public class Rigidbody : Component
     {
         public Vector3 velocity { get; set; }
@@ -28,10 +25,7 @@ namespace UnityEngine
         public bool useGravity { get; set; } = true;
         public bool isKinematic { get; set; }
         public RigidbodyConstraints constraints { get; set; }
-        public Vector3 centerOfMass { get; set; }
-        public CollisionDetectionMode collisionDetectionMode { get; set; }
-        public RigidbodyInterpolation interpolation { get; set; }
-        public float maxAngularVelocity { get; set; } = 7;
+        internal float maxAngularVelocity = 7;
         internal Vector3 force, torque;
         // The body's own pose, as the physics scene has it: taken from the transform when the body is
         // made and at each step, so a transform moved since then doesn't turn relative forces yet.
@@ -47,7 +41,6 @@ namespace UnityEngine
                 default: velocity += f; break;
             }
         }
-        public void AddForce(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddForce(new Vector3(x, y, z), mode);
         public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(pose * f, mode);
         float Inertia => mass * Math.Max(1f, Physics.Radius(this) * Physics.Radius(this)) * 0.4f;
         public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
@@ -76,28 +69,20 @@ namespace UnityEngine
             if (dir.sqrMagnitude == 0) dir = Vector3.up;
             AddForce(dir * power * scale, mode);
         }
-        public Vector3 worldCenterOfMass => transform.TransformPoint(centerOfMass);
-        public void MovePosition(Vector3 p) => transform.position = p;
-        public void MoveRotation(Quaternion q) => transform.rotation = q;
-        public void Sleep() { velocity = angularVelocity = Vector3.zero; }
-        public void WakeUp() { }
+        internal Vector3 worldCenterOfMass => transform.position;
         internal override void OnAttach() { Physics.bodies.Add(this); pose = transform.rotation; }
     }
 
     public class PhysicMaterial : Object
     {
         public float bounciness { get; set; }
-        public float dynamicFriction { get; set; } = 0.6f;
-        public float staticFriction { get; set; } = 0.6f;
     }
 
     public class Collider : Component
     {
         bool on = true;
         public PhysicMaterial sharedMaterial { get; set; }
-        public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
         public bool enabled { get => on; set => on = value; }
-        public bool isTrigger { get; set; }
         public Rigidbody attachedRigidbody => GetComponentInParent<Rigidbody>();
         internal virtual float LocalRadius => 0.5f;
         internal float WorldRadius { get { Vector3 s = transform.lossyScale; return LocalRadius * Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z))); } }
@@ -108,29 +93,17 @@ namespace UnityEngine
     public class SphereCollider : Collider
     {
         public float radius { get; set; } = 0.5f;
-        public Vector3 center { get; set; }
         internal override float LocalRadius => radius;
-        internal override Vector3 Center => transform.TransformPoint(center);
     }
 
     public class BoxCollider : Collider
     {
         public Vector3 size { get; set; } = Vector3.one;
-        public Vector3 center { get; set; }
         internal override float LocalRadius => Math.Max(size.x, Math.Max(size.y, size.z)) / 2;
-        internal override Vector3 Center => transform.TransformPoint(center);
-    }
-
-    public class CapsuleCollider : Collider
-    {
-        public float radius { get; set; } = 0.5f;
-        public float height { get; set; } = 2;
-        internal override float LocalRadius => Math.Max(radius, height / 2);
     }
 
     public class MeshCollider : Collider
     {
-        public bool convex { get; set; }
         /// <summary>The stand-in's sphere radius (Unity would use the mesh).</summary>
         public float radius { get; set; } = 0.5f;
         internal override float LocalRadius => radius;
@@ -144,16 +117,7 @@ namespace UnityEngine
     public struct WheelHit
     {
         public Vector3 point, normal;
-        public Collider collider;
-        public float force;
     }
-
-    public struct WheelFrictionCurve
-    {
-        public float extremumSlip, extremumValue, asymptoteSlip, asymptoteValue, stiffness;
-    }
-
-    public struct JointSpring { public float spring, damper, targetPosition; }
 
     public class WheelCollider : Collider
     {
@@ -162,16 +126,8 @@ namespace UnityEngine
         public float motorTorque { get; set; }
         public float brakeTorque { get; set; }
         public float steerAngle { get; set; }
-        public float mass { get; set; } = 20;
-        public float wheelDampingRate { get; set; } = 0.25f;
-        public float forceAppPointDistance { get; set; }
-        public JointSpring suspensionSpring { get; set; }
-        public WheelFrictionCurve forwardFriction { get; set; }
-        public WheelFrictionCurve sidewaysFriction { get; set; }
-        public float rpm { get; internal set; }
         internal float spin;
         internal override float LocalRadius => radius;
-        public bool isGrounded => GetGroundHit(out _);
 
         public bool GetGroundHit(out WheelHit hit)
         {
@@ -180,7 +136,7 @@ namespace UnityEngine
             Vector3 down = -transform.up;
             float reach = WorldRadius + suspensionDistance + 0.05f;
             if (!Physics.Raycast(Center, down, out RaycastHit r, reach + 0.01f, ~0, this)) return false;
-            hit = new WheelHit { point = r.point, normal = r.normal, collider = r.collider, force = 1 };
+            hit = new WheelHit { point = r.point, normal = r.normal };
             return true;
         }
 
@@ -197,21 +153,14 @@ namespace UnityEngine
     public struct ContactPoint
     {
         public Vector3 point, normal;
-        public Collider thisCollider, otherCollider;
-        public float separation;
     }
 
     public class Collision
     {
         public Collider collider { get; internal set; }
-        public Rigidbody rigidbody => collider ? collider.attachedRigidbody : null;
         public GameObject gameObject => collider.gameObject;
         public Transform transform => collider.transform;
-        public Vector3 relativeVelocity { get; internal set; }
-        public Vector3 impulse { get; internal set; }
         internal ContactPoint contact;
-        public int contactCount => 1;
-        public ContactPoint[] contacts => new[] { contact };
         public ContactPoint GetContact(int i) => contact;
     }
 
@@ -222,14 +171,12 @@ namespace UnityEngine
         public float distance { get; set; }
         public Collider collider { get; set; }
         public Transform transform => collider ? collider.transform : null;
-        public Rigidbody rigidbody => collider ? collider.attachedRigidbody : null;
     }
 
     public struct Ray
     {
         public Vector3 origin, direction;
         public Ray(Vector3 origin, Vector3 direction) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint(float d) => origin + direction * d;
     }
 
     public struct LayerMask
@@ -237,15 +184,11 @@ namespace UnityEngine
         public int value;
         static readonly string[] names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Terrain", "Tank", "Ceiling", "Projectile" };
         public static int NameToLayer(string name) => Array.IndexOf(names, name) is int i && i >= 0 && name != "" ? i : -1;
-        public static string LayerToName(int layer) => layer >= 0 && layer < names.Length ? names[layer] : "";
-        public static int GetMask(params string[] layers) => layers.Select(NameToLayer).Where(l => l >= 0).Aggregate(0, (m, l) => m | 1 << l);
-        public static implicit operator int(LayerMask m) => m.value;
-        public static implicit operator LayerMask(int v) => new LayerMask { value = v };
     }
 
     public static class Physics
     {
-        public static Vector3 gravity { get; set; } = new Vector3(0, -9.81f, 0);
+        static readonly Vector3 gravity = new Vector3(0, -9.81f, 0);
         internal static readonly List<Rigidbody> bodies = new List<Rigidbody>();
         internal static readonly List<Collider> colliders = new List<Collider>();
         static readonly HashSet<(Collider, Collider)> ignored = new HashSet<(Collider, Collider)>();
@@ -276,7 +219,6 @@ namespace UnityEngine
             if (ignore) { ignored.Add((a, b)); ignored.Add((b, a)); }
             else { ignored.Remove((a, b)); ignored.Remove((b, a)); }
         }
-        public static bool GetIgnoreCollision(Collider a, Collider b) => ignored.Contains((a, b));
 
         internal static void Step(float dt)
         {
@@ -313,7 +255,6 @@ namespace UnityEngine
             foreach (WheelCollider wc in OwnColliders(b).OfType<WheelCollider>().ToArray())
             {
                 if (wc.GetGroundHit(out WheelHit hit)) grounded.Add((wc, hit));
-                else wc.rpm = 0;
             }
             if (grounded.Count == 0) return;
             Vector3 up = b.transform.up;
@@ -329,7 +270,6 @@ namespace UnityEngine
                 f -= side * Vector3.Dot(b.velocity, side) * b.mass / dt / grounded.Count;
                 b.AddForce(f);
                 b.AddTorque(up * Vector3.Dot(Vector3.Cross(wc.Center - b.worldCenterOfMass, f), up));
-                wc.rpm = along / (2 * Mathf.PI * r) * 60;
                 wc.spin = (wc.spin + along / r * Mathf.Rad2Deg * dt) % 360;
             }
             float yaw = Vector3.Dot(b.angularVelocity, up) / (1 + 6 * dt);
@@ -344,7 +284,7 @@ namespace UnityEngine
         static void Contacts()
         {
             var now = new HashSet<(Collider, Collider)>();
-            var live = colliders.Where(c => Live(c) && !c.isTrigger).ToArray();
+            var live = colliders.Where(Live).ToArray();
             for (int i = 0; i < live.Length; i++)
                 for (int j = i + 1; j < live.Length; j++)
                 {
@@ -420,27 +360,22 @@ namespace UnityEngine
 
         static void Notify(Collider a, Collider c, string message)
         {
-            Rigidbody ra = Body(a), rc = Body(c);
-            Vector3 rel = (rc ? rc.velocity : Vector3.zero) - (ra ? ra.velocity : Vector3.zero);
             Touch(a, c, out Vector3 point, out Vector3 normal, out _);
-            Send(a, c, ra, new Collision { collider = c, relativeVelocity = rel, contact = new ContactPoint { point = point, normal = -normal, thisCollider = a, otherCollider = c } }, message);
-            Send(c, a, rc, new Collision { collider = a, relativeVelocity = -rel, contact = new ContactPoint { point = point, normal = normal, thisCollider = c, otherCollider = a } }, message);
+            Send(a, Body(a), new Collision { collider = c, contact = new ContactPoint { point = point, normal = -normal } }, message);
+            Send(c, Body(c), new Collision { collider = a, contact = new ContactPoint { point = point, normal = normal } }, message);
         }
 
-        static void Send(Collider self, Collider other, Rigidbody body, Collision col, string message)
+        static void Send(Collider self, Rigidbody body, Collision col, string message)
         {
             if (!self) return;
             Engine.SendToObject(self.gameObject, message, col);
             if (body && body.gameObject != self.gameObject) Engine.SendToObject(body.gameObject, message, col);
         }
 
-        public static bool Raycast(Vector3 origin, Vector3 direction) => Raycast(origin, direction, out _, float.PositiveInfinity, ~0);
-        public static bool Raycast(Vector3 origin, Vector3 direction, float maxDistance, int layerMask = ~0) => Raycast(origin, direction, out _, maxDistance, layerMask);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit) => Raycast(origin, direction, out hit, float.PositiveInfinity, ~0);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance) => Raycast(origin, direction, out hit, maxDistance, ~0);
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask) => Raycast(origin, direction, out hit, maxDistance, layerMask, null);
         public static bool Raycast(Ray ray, out RaycastHit hit) => Raycast(ray.origin, ray.direction, out hit, float.PositiveInfinity, ~0);
-        public static bool Raycast(Ray ray, out RaycastHit hit, float maxDistance, int layerMask = ~0) => Raycast(ray.origin, ray.direction, out hit, maxDistance, layerMask);
 
         internal static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hit, float maxDistance, int layerMask, Collider skip)
         {
@@ -451,7 +386,7 @@ namespace UnityEngine
             bool found = false;
             foreach (Collider c in colliders.ToArray())
             {
-                if (!Live(c) || c.isTrigger || c is WheelCollider || c == (object)skip || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
+                if (!Live(c) || c is WheelCollider || c == (object)skip || (layerMask & (1 << c.gameObject.layer)) == 0) continue;
                 if (skip != null && c.attachedRigidbody != null && c.attachedRigidbody == (object)skip.attachedRigidbody) continue;
                 float t; Vector3 normal;
                 if (c is TerrainCollider tc)

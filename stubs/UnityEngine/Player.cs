@@ -11,15 +11,12 @@ namespace UnityEngine
     public static class Time
     {
         public static float deltaTime { get; internal set; } = Engine.FrameTime;
-        public static float unscaledDeltaTime { get; internal set; } = Engine.FrameTime;
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static float fixedTime { get; internal set; }
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float timeScale { get; set; } = 1;
         public static int frameCount { get; internal set; }
-        public static float timeSinceLevelLoad => time;
-        internal static void Reset() { time = unscaledTime = fixedTime = 0; frameCount = 0; timeScale = 1; deltaTime = unscaledDeltaTime = Engine.FrameTime; }
+        internal static void Reset() { time = fixedTime = 0; frameCount = 0; timeScale = 1; deltaTime = Engine.FrameTime; }
     }
 
     public enum KeyCode
@@ -69,8 +66,6 @@ namespace UnityEngine
         public static bool GetMouseButton(int b) => GetKey(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonDown(int b) => GetKeyDown(KeyCode.Mouse0 + b);
         public static bool GetMouseButtonUp(int b) => GetKeyUp(KeyCode.Mouse0 + b);
-        public static bool anyKey => held.Count > 0;
-        public static bool anyKeyDown => down.Count > 0;
         public static float GetAxis(string name) => name == "Mouse X" ? axes.x : name == "Mouse Y" ? axes.y : 0;
     }
 
@@ -79,19 +74,13 @@ namespace UnityEngine
         public static void Log(object m) => Engine.Log("[log] " + m);
         public static void LogWarning(object m) => Engine.Log("[warning] " + m);
         public static void LogError(object m) => Engine.Log("[error] " + m);
-        public static void LogException(Exception e) => Engine.Report(e);
-        public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration = 0) { }
-        public static void DrawLine(Vector3 a, Vector3 b) { }
-        public static void DrawLine(Vector3 a, Vector3 b, Color color, float duration = 0) { }
     }
 
     public static class Application
     {
         public static int targetFrameRate { get; set; } = -1;
         public static void Quit() { Engine.quitRequested = true; }
-        public static bool isEditor => false;
-        public static bool isPlaying => true;
     }
 
     public enum CursorLockMode { None, Locked, Confined }
@@ -148,27 +137,17 @@ namespace UnityEngine
         public static int GetInt(string key, int def = 0) => Values.TryGetValue(key, out object v) && v is int i ? i : def;
         public static float GetFloat(string key, float def = 0) => Values.TryGetValue(key, out object v) && v is float f ? f : def;
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { if (Values.Remove(key)) Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
     }
 
     public static class Resources
     {
         public static T[] LoadAll<T>(string path) where T : Object =>
             Engine.resources.TryGetValue(path, out var list) ? list.OfType<T>().ToArray() : new T[0];
-        public static T Load<T>(string path) where T : Object
-        {
-            int i = path.LastIndexOf('/');
-            string folder = i < 0 ? "" : path.Substring(0, i), file = path.Substring(i + 1);
-            return LoadAll<T>(folder).FirstOrDefault(o => o.name == file);
-        }
     }
 
     public struct Resolution
     {
         public int width, height;
-        public int refreshRate;
-        public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
     }
 
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
@@ -177,16 +156,14 @@ namespace UnityEngine
     {
         public static Resolution[] resolutions { get; set; } =
         {
-            new Resolution { width = 1280, height = 720, refreshRate = 60 },
-            new Resolution { width = 1600, height = 900, refreshRate = 60 },
-            new Resolution { width = 1920, height = 1080, refreshRate = 60 },
+            new Resolution { width = 1280, height = 720 },
+            new Resolution { width = 1600, height = 900 },
+            new Resolution { width = 1920, height = 1080 },
         };
         public static int width { get; private set; } = 1920;
         public static int height { get; private set; } = 1080;
-        public static bool fullScreen { get; set; } = true;
-        public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.FullScreenWindow;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
-        public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
+        public static FullScreenMode fullScreenMode { get; private set; } = FullScreenMode.FullScreenWindow;
+        public static Resolution currentResolution => new Resolution { width = width, height = height };
         public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; }
     }
 
@@ -196,7 +173,6 @@ namespace UnityEngine
         static int level = 3;
         public static int GetQualityLevel() => level;
         public static void SetQualityLevel(int index) { level = Mathf.Clamp(index, 0, names.Length - 1); }
-        public static void SetQualityLevel(int index, bool applyExpensiveChanges) => SetQualityLevel(index);
     }
 }
 
@@ -205,7 +181,6 @@ namespace UnityEngine.SceneManagement
     public struct Scene
     {
         public string name { get; internal set; }
-        public int buildIndex { get; internal set; }
     }
 
     public static class SceneManager

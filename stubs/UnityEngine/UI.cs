@@ -14,8 +14,6 @@ namespace UnityEngine.Events
     {
         [SerializeField] UnityAction calls;
         public void AddListener(UnityAction a) => calls += a;
-        public void RemoveListener(UnityAction a) => calls -= a;
-        public void RemoveAllListeners() => calls = null;
         public void Invoke()
         {
             if (calls == null) return;
@@ -29,23 +27,12 @@ namespace UnityEngine.Events
     {
         [SerializeField] UnityAction<T0> calls;
         public void AddListener(UnityAction<T0> a) => calls += a;
-        public void RemoveListener(UnityAction<T0> a) => calls -= a;
-        public void RemoveAllListeners() => calls = null;
         public void Invoke(T0 v)
         {
             if (calls == null) return;
             foreach (UnityAction<T0> a in calls.GetInvocationList())
                 try { a(v); } catch (Exception e) { Engine.Report(e); }
         }
-    }
-}
-
-namespace UnityEngine
-{
-    public class RectTransform : Component
-    {
-        public Vector2 sizeDelta { get; set; }
-        public Vector2 anchoredPosition { get; set; }
     }
 }
 
@@ -60,11 +47,6 @@ namespace UnityEngine.UI
     {
         public Sprite sprite { get; set; }
         public float fillAmount { get; set; } = 1;
-    }
-
-    public class Text : Graphic
-    {
-        public string text { get; set; } = "";
     }
 
     public class Selectable : Behaviour
@@ -84,7 +66,6 @@ namespace UnityEngine.UI
     {
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         float val, min, max = 1;
-        public bool wholeNumbers { get; set; }
         public SliderEvent onValueChanged { get; set; } = new SliderEvent();
         public float minValue { get => min; set { min = value; this.value = val; } }
         public float maxValue { get => max; set { max = value; this.value = val; } }
@@ -93,39 +74,29 @@ namespace UnityEngine.UI
             get => val;
             set
             {
-                float v = Mathf.Clamp(wholeNumbers ? Mathf.Round(value) : value, min, max);
+                float v = Mathf.Clamp(value, min, max);
                 if (v == val) return;
                 val = v;
                 onValueChanged.Invoke(v);
             }
         }
-        public void SetValueWithoutNotify(float v) { val = Mathf.Clamp(v, min, max); }
     }
 
-    public class Toggle : Selectable
-    {
-        public bool isOn { get; set; }
-    }
 }
 
 namespace UnityEngine.EventSystems
 {
     public class EventSystem : Behaviour { public static EventSystem current { get; set; } }
 
-    public class BaseEventData { public BaseEventData(EventSystem system) { } }
-
-    public class PointerEventData : BaseEventData
+    public class PointerEventData
     {
         public enum InputButton { Left, Right, Middle }
         public InputButton button { get; set; }
-        public Vector2 position { get; set; }
-        public PointerEventData(EventSystem system) : base(system) { }
+        public PointerEventData(EventSystem system) { }
     }
 
-    public interface IEventSystemHandler { }
-    public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
-    public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+    public interface IPointerDownHandler { void OnPointerDown(PointerEventData eventData); }
+    public interface IPointerUpHandler { void OnPointerUp(PointerEventData eventData); }
 }
 
 namespace TMPro
@@ -146,7 +117,6 @@ namespace TMPro
         public class OptionData
         {
             public string text;
-            public UnityEngine.Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
         }
@@ -172,6 +142,5 @@ namespace TMPro
         public void ClearOptions() { options.Clear(); val = 0; captionText = ""; }
         public void AddOptions(List<string> list) { foreach (string s in list) options.Add(new OptionData(s)); RefreshShownValue(); }
         public void RefreshShownValue() { captionText = val < options.Count ? options[val].text : ""; }
-        public void SetValueWithoutNotify(int v) { val = v; RefreshShownValue(); }
     }
 }
