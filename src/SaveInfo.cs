@@ -50,17 +50,17 @@ public class SaveInfo : MonoBehaviour
         towerOfTurretsHighscore = PlayerPrefs.GetInt("towerOfTurretsHighscore");
 
         treeXP = LoadList("treeXP", trees, 0);
-        weaponResearch = LoadList("weaponResearch", GameControl.gc.WeaponList.Length, 0).Select(x => x == 1).ToList();
-        tracksUnlocked = LoadList("tracksUnlocked", 3, 1).Select(x => x == 1).ToList();
-        tracksEquipped = LoadList("tracksEquipped", 3, 1).Select(x => x == 1).ToList();
-        girdersUnlocked = LoadList("girdersUnlocked", 4, 1).Select(x => x == 1).ToList();
-        girdersEquipped = LoadList("girdersEquipped", 4, 1).Select(x => x == 1).ToList();
-        armorUnlocked = LoadList("armorUnlocked", 4, 1).Select(x => x == 1).ToList();
-        armorEquipped = LoadList("armorEquipped", 4, 1).Select(x => x == 1).ToList();
-        turretsUnlocked = LoadList("turretsUnlocked", 4, 1).Select(x => x == 1).ToList();
-        turretsEquipped = LoadList("turretsEquipped", 4, 1).Select(x => x == 1).ToList();
-        barrelsUnlocked = LoadList("barrelsUnlocked", 5, 1).Select(x => x == 1).ToList();
-        barrelsEquipped = LoadList("barrelsEquipped", 5, 1).Select(x => x == 1).ToList();
+        weaponResearch = LoadBools("weaponResearch", GameControl.gc.WeaponList.Length, 0);
+        tracksUnlocked = LoadBools("tracksUnlocked", 3, 1);
+        tracksEquipped = LoadBools("tracksEquipped", 3, 1);
+        girdersUnlocked = LoadBools("girdersUnlocked", 4, 1);
+        girdersEquipped = LoadBools("girdersEquipped", 4, 1);
+        armorUnlocked = LoadBools("armorUnlocked", 4, 1);
+        armorEquipped = LoadBools("armorEquipped", 4, 1);
+        turretsUnlocked = LoadBools("turretsUnlocked", 4, 1);
+        turretsEquipped = LoadBools("turretsEquipped", 4, 1);
+        barrelsUnlocked = LoadBools("barrelsUnlocked", 5, 1);
+        barrelsEquipped = LoadBools("barrelsEquipped", 5, 1);
 
         level = FindLevel(totalXP);
     }
@@ -78,6 +78,11 @@ public class SaveInfo : MonoBehaviour
             list.Add(0);
         }
         return list.Take(count).ToList();
+    }
+
+    List<bool> LoadBools(string key, int count, int firstValue)
+    {
+        return LoadList(key, count, firstValue).Select(x => x == 1).ToList();
     }
 
     public void SaveStats()

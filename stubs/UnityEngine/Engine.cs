@@ -121,14 +121,14 @@ namespace UnityEngine
         static void CallStarts()
         {
             foreach (MonoBehaviour m in Live())
-                if (!m.started && g(m)) { m.started = true; Send(m, "Start"); }
+                if (!m.started && Active(m)) { m.started = true; Send(m, "Start"); }
         }
-        static bool g(MonoBehaviour m) => !m.destroyed && m.gameObject.activeInHierarchy && m.enabledFlag;
+        static bool Active(MonoBehaviour m) => !m.destroyed && m.gameObject.activeInHierarchy && m.enabledFlag;
 
         static void Broadcast(string message)
         {
             foreach (MonoBehaviour m in Live())
-                if (m.started && g(m)) Send(m, message);
+                if (m.started && Active(m)) Send(m, message);
         }
 
         /// <summary>Sends a message found by name (any access level) to one behaviour.</summary>

@@ -42,7 +42,7 @@ namespace UnityEngine
             }
         }
         public void AddRelativeForce(Vector3 f, ForceMode mode = ForceMode.Force) => AddForce(pose * f, mode);
-        float Inertia => mass * Math.Max(1f, Physics.Radius(this) * Physics.Radius(this)) * 0.4f;
+        internal float Inertia { get { float r = Physics.Radius(this); return mass * Math.Max(1f, r * r) * 0.4f; } }
         public void AddTorque(Vector3 t, ForceMode mode = ForceMode.Force)
         {
             switch (mode)
@@ -229,7 +229,7 @@ namespace UnityEngine
                 Wheels(b, dt);
                 Vector3 v = b.velocity + b.force / b.mass * dt + (b.useGravity ? gravity * dt : Vector3.zero);
                 v *= 1f / (1f + b.drag * dt);
-                Vector3 w = b.angularVelocity + b.torque / (b.mass * Math.Max(1f, Radius(b) * Radius(b)) * 0.4f) * dt;
+                Vector3 w = b.angularVelocity + b.torque / b.Inertia * dt;
                 w *= 1f / (1f + b.angularDrag * dt);
                 if (w.magnitude > b.maxAngularVelocity) w = w.normalized * b.maxAngularVelocity;
                 b.force = b.torque = Vector3.zero;
