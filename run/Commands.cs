@@ -28,7 +28,7 @@ namespace TankMania.Run
             List<string> a = Split(line);
             if (a.Count == 0) return true;
             string verb = a[0].ToLowerInvariant();
-            if (verb != "show" && heldUntilNext is KeyCode held)
+            if (verb != "show" && verb != "hover" && heldUntilNext is KeyCode held)
             {
                 Input.SetKey(held, false);
                 heldUntilNext = null;
@@ -39,11 +39,13 @@ namespace TankMania.Run
                 switch (verb)
                 {
                     case "press": Hold(Key(a[1]), Seconds(a, 2)); break;
+                    case "hold": heldUntilNext = Key(a[1]); Input.SetKey(Key(a[1]), true); Engine.RunFrames(1); break;
                     case "mouse": Hold(KeyCode.Mouse0 + int.Parse(a[1]), Seconds(a, 2)); break;
                     case "look": Input.MoveMouse(Number(a[1]), Number(a[2])); Engine.RunFrames(1); break;
                     case "scroll": Input.Scroll(Number(a[1])); Engine.RunFrames(1); break;
                     case "click": Click(a[1], false, a.Count > 2 ? Number(a[2]) : -1); break;
                     case "rclick": Click(a[1], true, a.Count > 2 ? Number(a[2]) : -1); break;
+                    case "hover": Hover(a[1]); break;
                     case "set": Set(a[1], a[2]); break;
                     case "edit": Edit(a[1], a[2], a[3], a[4]); break;
                     case "wait": Engine.RunSeconds(Number(a[1])); break;
@@ -114,6 +116,14 @@ namespace TankMania.Run
             Engine.RunSeconds(seconds < 0 ? Engine.FrameTime : seconds);
             Input.SetKey(key, false);
             foreach (IPointerUpHandler h in target.GetComponents<IPointerUpHandler>()) h.OnPointerUp(data);
+            Engine.RunFrames(1);
+        }
+
+        void Hover(string name)
+        {
+            GameObject target = Named(name).FirstOrDefault(g => g.GetComponents<IPointerEnterHandler>().Length > 0);
+            if (target == null) { output.WriteLine("Nothing called " + name + " to point at"); return; }
+            foreach (IPointerEnterHandler h in target.GetComponents<IPointerEnterHandler>()) h.OnPointerEnter(new PointerEventData(EventSystem.current));
             Engine.RunFrames(1);
         }
 

@@ -18,6 +18,7 @@ namespace TankMania.Run
                 var inv = g.AddComponent<InventoryWeapon>();
                 GameObject button = Go("Button", g);
                 button.AddComponent<Button>().onClick.AddListener(inv.ClickOn);
+                button.AddComponent<PointerEvents>().enter.AddListener(inv.HoverOver);
                 Set(inv, "weaponNameObject", Text("Name", button));
                 Set(inv, "weaponImageObject", Image("Image", g));
                 Set(inv, "weaponCountObject", Text("Count", g));

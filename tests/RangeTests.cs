@@ -370,15 +370,14 @@ namespace TankMania.Tests
         {
             Shooting shooting = tank.GetComponent<Shooting>();
             Inventory inventory = tank.GetComponent<Inventory>();
-            Input.SetKey(KeyCode.I, true);
-            Do("wait 0.1");
+            Do("hold I", "hover Cluster");
             Assert.True(inventory.open && tank.inventoryOpen && inventory.inventoryScreen.activeSelf);
             Assert.Equal(10, Object.FindObjectsOfType<InventoryWeapon>().Length);
             Assert.Equal(new[] { 5, 5, 4, 4, 3, 3, 2, 2, 1, 1 }, inventory.inventoryList.GetChild(0).GetComponentsInChildren<InventoryWeapon>().Select(w => GameControl.FindWeaponTier(w.weaponNumber)));
-            inventory.hoverSelection = GameControl.FindWeaponNumber("[001-3-]");
-            Input.SetKey(KeyCode.I, false);
             Do("wait 0.1");
             Assert.False(inventory.open || inventory.inventoryScreen.activeSelf);
+            Assert.Equal(GameControl.FindWeaponNumber("[001-3-]"), shooting.weapon);
+            Do("hold I", "wait 0.2");
             Assert.Equal(GameControl.FindWeaponNumber("[001-3-]"), shooting.weapon);
 
             PlayerPrefs.SetString("Inventory Preference", "Press and Click");
