@@ -256,7 +256,7 @@ namespace TankMania.Run
             for (int i = 0; i < turrets.Length; i++)
             {
                 var point = Go("Turret Spawnpoint " + (i + 1), enemies, turrets[i].x, 0, turrets[i].z).AddComponent<TurretSpawnPoint>();
-                point.healthDispenser = Go("Health Dispenser Spawnpoint", point.gameObject, 4, 0, 0).AddComponent<HealthDispenserSpawnPoint>();
+                Go("Health Dispenser Spawnpoint", point.gameObject, 4, 0, 0).AddComponent<HealthDispenserSpawnPoint>();
             }
             Go("Friendly Turret Spawnpoint", Go("Friendly Turret Spawnpoints", room), 25 * side, 0, -60).AddComponent<TurretSpawnPoint>().isFriendly = true;
             GameObject dispensers = Go("Health Dispenser Spawnpoints", room);

@@ -60,7 +60,7 @@ public class GameControl : MonoBehaviour
     public void SpawnTank(Vector3 pos, Vector3 rot, bool friendly = false, int layout = 11111)
     {
         RaycastHit raycastHit;
-        Physics.Raycast(new Vector3(pos.x, 100f, pos.z), Vector3.down, out raycastHit, 1000f, LayerMask.NameToLayer("Terrain"));
+        Physics.Raycast(new Vector3(pos.x, 100f, pos.z), Vector3.down, out raycastHit, 1000f, 1 << LayerMask.NameToLayer("Terrain"));
         rot = new Vector3(raycastHit.normal.x, rot.y, raycastHit.normal.z);
 
         if (pos.y == 0)
@@ -108,7 +108,7 @@ public class GameControl : MonoBehaviour
     public void SpawnTurret(Vector3 pos, Vector3 rot, AIHandler.TurretType turretType, float diffMod = 1, bool friendly = false)
     {
         RaycastHit raycastHit;
-        Physics.Raycast(new Vector3(pos.x, 100f, pos.z), Vector3.down, out raycastHit, 1000f, ~LayerMask.NameToLayer("Ceiling"));
+        Physics.Raycast(new Vector3(pos.x, 100f, pos.z), Vector3.down, out raycastHit, 1000f, ~(1 << LayerMask.NameToLayer("Ceiling")));
         rot = new Vector3(raycastHit.normal.x, rot.y, raycastHit.normal.z);
 
         if (pos.y == 0)
@@ -138,7 +138,7 @@ public class GameControl : MonoBehaviour
         float diffMod = 1f, float refillTime = 0, float dispenseRate = 0.1f, float range = 10)
     {
         RaycastHit raycastHit;
-        Physics.Raycast(new Vector3(pos.x, 100f, pos.z), Vector3.down, out raycastHit, 1000f, ~LayerMask.NameToLayer("Ceiling"));
+        Physics.Raycast(new Vector3(pos.x, 100f, pos.z), Vector3.down, out raycastHit, 1000f, ~(1 << LayerMask.NameToLayer("Ceiling")));
         rot = new Vector3(raycastHit.normal.x, rot.y, raycastHit.normal.z);
 
         if (pos.y == 0)
@@ -173,7 +173,7 @@ public class GameControl : MonoBehaviour
     public void SpawnSupplyCrate(Vector3 pos, Vector3 rot, CrateHandler.CrateType crateType, float mod = 1)
     {
         RaycastHit raycastHit;
-        Physics.Raycast(new Vector3(pos.x, 100f, pos.z), Vector3.down, out raycastHit, 1000f, ~LayerMask.NameToLayer("Ceiling"));
+        Physics.Raycast(new Vector3(pos.x, 100f, pos.z), Vector3.down, out raycastHit, 1000f, ~(1 << LayerMask.NameToLayer("Ceiling")));
         rot = new Vector3(raycastHit.normal.x, rot.y, raycastHit.normal.z);
 
         if (pos.y == 0)

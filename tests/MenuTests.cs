@@ -144,6 +144,8 @@ namespace TankMania.Tests
             Assert.Equal(20, Save.sines);
             Assert.True(Save.turretsUnlocked[1] && Save.turretsEquipped[1]);
             Assert.Equal("1,1,0,0", PlayerPrefs.GetString("turretsUnlocked"));
+            Do("set Turret Destroyer");
+            Assert.True(Save.turretsEquipped[1] && !Save.turretsEquipped[2]);
 
             Do("set Turret Closed");
             Assert.Equal("1,0,0,0", PlayerPrefs.GetString("turretsEquipped"));

@@ -122,6 +122,9 @@ namespace TankMania.Tests
         [Fact]
         public void MouseLookTurnsTurretAndBarrelWithinTheClamps()
         {
+            GameControl.gc.SpawnTank(new Vector3(0, 0, -3), Vector3.up, true);
+            Do("wait 0.5");
+            Assert.True(tank.cameraThirdPerson.transform.localPosition.z > -4);
             Do("look 450 0", "wait 1.5");
             Assert.Equal(45, tank.turretObject.transform.localEulerAngles.y, 0);
             Do("look 0 -600", "wait 1.5");

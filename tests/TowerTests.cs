@@ -24,10 +24,11 @@ namespace TankMania.Tests
         public void ClearingAFloorOpensTheExitAndDrivingOutStartsTheNext()
         {
             Assert.Empty(Turrets());
-            Do("wait 5");
+            Do("edit \"Tower Of Turrets Control\" TowerOfTurretsControl dispensers 1", "wait 5");
             Assert.Equal(1, Turrets().Count(t => !t.isFriendly));
             Assert.True(tower.entranceDoorL.open && !tower.exitDoorL.open);
-            Assert.Contains(Find<DispenserHandler>().transform.position, new[] { new Vector3(-10, 0.8f, 120) });
+            Assert.True(tower.roomPreset.turretSpawns.Single(s => s.hasSpawned).healthDispenser.hasSpawned);
+            Assert.Equal(new Vector3(-10, 0.8f, 120), GameControl.gc.healthDispenserList[1].transform.position);
             Assert.True(tower.roomPreset.gameObject.activeSelf);
 
             foreach (Initialization t in Turrets()) t.GetComponent<Deaths>().DamageTank(1000);
@@ -78,6 +79,9 @@ namespace TankMania.Tests
         [Fact]
         public void EachTurretTypeGetsItsStatsScaledByTheDifficulty()
         {
+            var ceiling = new GameObject("Ceiling Light") { layer = LayerMask.NameToLayer("Ceiling") };
+            ceiling.transform.position = new Vector3(100, 10, 110);
+            ceiling.AddComponent<SphereCollider>();
             foreach (AIHandler.TurretType type in new[] { AIHandler.TurretType.Sniper, AIHandler.TurretType.Heavy })
                 GameControl.gc.SpawnTurret(new Vector3(100, 0, 100 + 10 * (int)type), Vector3.zero, type, 2);
             Do("wait 0.1");
@@ -85,6 +89,7 @@ namespace TankMania.Tests
             AIHandler heavy = Object.FindObjectsOfType<AIHandler>().Single(a => a.turretType == AIHandler.TurretType.Heavy);
             Initialization s = sniper.GetComponent<Initialization>(), h = heavy.GetComponent<Initialization>();
             Assert.Equal((400f, 4f, 3f, 4f, 50), (sniper.range, sniper.reloadSpeed, sniper.power, s.damageMod, s.healthMax));
+            Assert.Equal(1, sniper.transform.position.y, 1);
             Assert.Equal((200, 0.5f, 35f), (h.armor, h.armorBlock, heavy.barrelRotation));
             Assert.Equal("Sniper", s.usernameDisplay.GetComponent<TMPro.TextMeshPro>().text);
         }

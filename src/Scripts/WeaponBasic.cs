@@ -832,6 +832,7 @@ public class WeaponBasic : MonoBehaviour
                 if (startLifeTimeOnHit && lifeTime > 0)
                 {
                     StartCoroutine(ExplosionTimer(lifeTime));
+                    startLifeTimeOnHit = false;
                 }
 
                 if (onHitStick || onlyStickTank)
@@ -872,6 +873,7 @@ public class WeaponBasic : MonoBehaviour
             if (startLifeTimeOnHit && lifeTime > 0)
             {
                 StartCoroutine(ExplosionTimer(lifeTime));
+                startLifeTimeOnHit = false;
             }
 
             if (onHitStick || onlyStickTank)

@@ -16,7 +16,7 @@ public class WeaponScrolling : MonoBehaviour
     // Start is called before the first frame update
     void Start()
     {
-        scrollAmount = GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length * 36 * Time.deltaTime;
+        scrollAmount = GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length * 36;
         scrollLimit = GameControl.gc.GetComponent<SaveInfo>().treeXP.ToArray().Length * 120;
     }
 
@@ -41,20 +41,20 @@ public class WeaponScrolling : MonoBehaviour
     {
         if(scrollingLeft)
         {
-            treeParent.transform.position = new Vector3(treeParent.transform.position.x + scrollAmount, 0, 0);
+            treeParent.transform.position = new Vector3(treeParent.transform.position.x + scrollAmount * Time.deltaTime, 0, 0);
         }
         else if(scrollingRight)
         {
-            treeParent.transform.position = new Vector3(treeParent.transform.position.x - scrollAmount, 0, 0);
+            treeParent.transform.position = new Vector3(treeParent.transform.position.x - scrollAmount * Time.deltaTime, 0, 0);
         }
 
         if(Input.mouseScrollDelta.y < 0)
         {
-            treeParent.transform.position = new Vector3(treeParent.transform.position.x + scrollAmount * 4, 0, 0);
+            treeParent.transform.position = new Vector3(treeParent.transform.position.x + scrollAmount * 4 * Time.deltaTime, 0, 0);
         }
         else if (Input.mouseScrollDelta.y > 0)
         {
-            treeParent.transform.position = new Vector3(treeParent.transform.position.x - scrollAmount * 4, 0, 0);
+            treeParent.transform.position = new Vector3(treeParent.transform.position.x - scrollAmount * 4 * Time.deltaTime, 0, 0);
         }
         treeParent.transform.localPosition = new Vector3(Mathf.Clamp(treeParent.transform.localPosition.x, -scrollLimit, 0), 0, 0);
     }

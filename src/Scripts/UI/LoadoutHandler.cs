@@ -440,28 +440,28 @@ public class LoadoutHandler : MonoBehaviour {
 
 
     void LoadLoadout() {
-        tracksUnlocked = save.tracksUnlocked;
-        tracksEquipped = save.tracksEquipped;
-        girdersUnlocked = save.girdersUnlocked;
-        girdersEquipped = save.girdersEquipped;
-        armorUnlocked = save.armorUnlocked;
-        armorEquipped = save.armorEquipped;
-        turretsUnlocked = save.turretsUnlocked;
-        turretsEquipped = save.turretsEquipped;
-        barrelsUnlocked = save.barrelsUnlocked;
-        barrelsEquipped = save.barrelsEquipped;
+        tracksUnlocked = new List<bool>(save.tracksUnlocked);
+        tracksEquipped = new List<bool>(save.tracksEquipped);
+        girdersUnlocked = new List<bool>(save.girdersUnlocked);
+        girdersEquipped = new List<bool>(save.girdersEquipped);
+        armorUnlocked = new List<bool>(save.armorUnlocked);
+        armorEquipped = new List<bool>(save.armorEquipped);
+        turretsUnlocked = new List<bool>(save.turretsUnlocked);
+        turretsEquipped = new List<bool>(save.turretsEquipped);
+        barrelsUnlocked = new List<bool>(save.barrelsUnlocked);
+        barrelsEquipped = new List<bool>(save.barrelsEquipped);
     }
     void SaveLoadout() {
-        save.tracksUnlocked = tracksUnlocked;
-        save.tracksEquipped = tracksEquipped;
-        save.girdersUnlocked = girdersUnlocked;
-        save.girdersEquipped = girdersEquipped;
-        save.armorUnlocked = armorUnlocked;
-        save.armorEquipped = armorEquipped;
-        save.turretsUnlocked = turretsUnlocked;
-        save.turretsEquipped = turretsEquipped;
-        save.barrelsUnlocked = barrelsUnlocked;
-        save.barrelsEquipped = barrelsEquipped;
+        save.tracksUnlocked = new List<bool>(tracksUnlocked);
+        save.tracksEquipped = new List<bool>(tracksEquipped);
+        save.girdersUnlocked = new List<bool>(girdersUnlocked);
+        save.girdersEquipped = new List<bool>(girdersEquipped);
+        save.armorUnlocked = new List<bool>(armorUnlocked);
+        save.armorEquipped = new List<bool>(armorEquipped);
+        save.turretsUnlocked = new List<bool>(turretsUnlocked);
+        save.turretsEquipped = new List<bool>(turretsEquipped);
+        save.barrelsUnlocked = new List<bool>(barrelsUnlocked);
+        save.barrelsEquipped = new List<bool>(barrelsEquipped);
     }
 
     void Update() {

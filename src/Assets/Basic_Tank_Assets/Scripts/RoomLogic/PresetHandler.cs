@@ -18,7 +18,8 @@ public class PresetHandler : MonoBehaviour
         }
         foreach (TurretSpawnPoint spawnpoint in turretSpawns)
         {
-            turretDispenserSpawns.Add(spawnpoint.transform.Find("Health Dispenser Spawnpoint").GetComponent<HealthDispenserSpawnPoint>());
+            spawnpoint.healthDispenser = spawnpoint.transform.Find("Health Dispenser Spawnpoint").GetComponent<HealthDispenserSpawnPoint>();
+            turretDispenserSpawns.Add(spawnpoint.healthDispenser);
         }
         foreach (Transform item in transform.Find("Friendly Turret Spawnpoints"))
         {

@@ -274,7 +274,7 @@ public class Shooting : MonoBehaviour
                 wepRef.parentTank = this.gameObject;
                 wepRef.parentInit = tank;
                 wepRef.damage = Mathf.RoundToInt(projectilePhysical.GetComponent<WeaponBasic>().damage * tank.damageMod);
-                projectilePhysical.GetComponent<Rigidbody>().AddRelativeForce(projectilePhysical.transform.forward * projectile.GetComponent<WeaponBasic>().speed * power, ForceMode.VelocityChange);
+                projectilePhysical.GetComponent<Rigidbody>().AddForce(projectilePhysical.transform.forward * projectile.GetComponent<WeaponBasic>().speed * power, ForceMode.VelocityChange);
                 wepRef.power = power;
             }
 

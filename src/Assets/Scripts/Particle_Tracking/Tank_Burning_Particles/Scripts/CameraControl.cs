@@ -173,7 +173,7 @@ public class CameraControl : MonoBehaviour
 
             }
 
-            if (Physics.Raycast(transform.position, (tank.cameraThirdPerson.transform.position - transform.position).normalized, out cameraInfo, 6f, LayerMask.NameToLayer("Tank")))
+            if (Physics.Raycast(transform.position, (tank.cameraThirdPerson.transform.position - transform.position).normalized, out cameraInfo, 6f, 1 << LayerMask.NameToLayer("Tank")))
             {
                 Debug.DrawRay(transform.position, (tank.cameraThirdPerson.transform.position - transform.position).normalized * 6f, Color.red, Time.deltaTime);
                 if (Vector3.Distance(transform.position, cameraInfo.point) < targetCameraDistance && Vector3.Distance(transform.position, cameraInfo.point) > 2f)
