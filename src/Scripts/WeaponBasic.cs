@@ -79,10 +79,6 @@ public class WeaponBasic : MonoBehaviour
     [Tooltip("Whether the shot follows the camera")]
     public bool guided;
 
-    public bool Guided { get => Guided2; set => Guided2 = value; }
-    public bool Guided1 { get => Guided2; set => Guided2 = value; }
-    public bool Guided2 { get => guided; set => guided = value; }
-
     public float rotateSpeed;
 
     [Space(5)]
@@ -467,7 +463,7 @@ public class WeaponBasic : MonoBehaviour
                 transform.rotation = Quaternion.LookRotation(GetComponent<Rigidbody>().velocity);
             }
 
-            if (Guided && safetyFuseReady)
+            if (guided && safetyFuseReady)
             {
                 if (Physics.Raycast(parentTank.GetComponent<Initialization>().cameraAim.GetComponent<Camera>().ScreenPointToRay(Input.mousePosition), out RaycastHit hit))
                 {
