@@ -302,12 +302,12 @@ public class WeaponBasic : MonoBehaviour
 
                 if (damageOverTime)
                 {
-                    DamageOverTimeTracker collider = new GameObject { transform = { parent = hit.transform.root } }.AddComponent<DamageOverTimeTracker>();
-                    collider.delayHits = DOTHits;
-                    collider.damageRate = DOTDamage;
-                    collider.damageDelay = DOTDelay;
-                    collider.ignoreArmor = ignoresArmor;
-                    collider.damageRange = DOTRange;
+                    DamageOverTimeTracker tracker = new GameObject { transform = { parent = hit.transform.root } }.AddComponent<DamageOverTimeTracker>();
+                    tracker.delayHits = DOTHits;
+                    tracker.damageRate = DOTDamage;
+                    tracker.damageDelay = DOTDelay;
+                    tracker.ignoreArmor = ignoresArmor;
+                    tracker.damageRange = DOTRange;
                 }
 
                 if (ignoresArmor)
@@ -352,12 +352,12 @@ public class WeaponBasic : MonoBehaviour
 
                 if (damageOverTime)
                 {
-                    DamageOverTimeTracker collider = new GameObject { transform = { parent = hit.transform.root } }.AddComponent<DamageOverTimeTracker>();
-                    collider.delayHits = DOTHits;
-                    collider.damageRate = DOTDamage;
-                    collider.damageDelay = DOTDelay;
-                    collider.ignoreArmor = ignoresArmor;
-                    collider.damageRange = DOTRange;
+                    DamageOverTimeTracker tracker = new GameObject { transform = { parent = hit.transform.root } }.AddComponent<DamageOverTimeTracker>();
+                    tracker.delayHits = DOTHits;
+                    tracker.damageRate = DOTDamage;
+                    tracker.damageDelay = DOTDelay;
+                    tracker.ignoreArmor = ignoresArmor;
+                    tracker.damageRange = DOTRange;
                 }
 
                 if (hit.GetComponent<Deaths>() != null)
