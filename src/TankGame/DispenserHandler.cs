@@ -489,7 +489,7 @@ public class DispenserHandler : MonoBehaviour
 
             healthDisplayText.GetComponent<TMPro.TextMeshPro>().text = healthCurrent + "/" + healthMax;
 
-            healthDisplayBar.transform.localPosition = new Vector3(5 - Mathf.Clamp(5 * ((float)healthCurrent / (float)healthMax), 0, 5), 0, 0);
+            healthDisplayBar.transform.localPosition = new Vector3(5 - Mathf.Clamp(5 * ((float)healthCurrent / healthMax), 0, 5), 0, 0);
 
 
             liquidDisplayText.GetComponent<TMPro.TextMeshPro>().text = (int)healthPool + "/" + maxHealthPool;

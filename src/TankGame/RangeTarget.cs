@@ -90,7 +90,7 @@ public class RangeTarget : MonoBehaviour
             // Update Health text
             target.healthDisplayText.GetComponent<TMPro.TextMeshPro>().text = target.healthCurrent + "/" + target.healthMax;
 
-            target.healthDisplayBar.transform.localPosition = new Vector3(5 - Mathf.Clamp(5 * ((float)target.healthCurrent / (float)target.healthMax), 0, 5), 0, 0);
+            target.healthDisplayBar.transform.localPosition = new Vector3(5 - Mathf.Clamp(5 * ((float)target.healthCurrent / target.healthMax), 0, 5), 0, 0);
 
             // Update Armor Text
             target.armorDisplayText.GetComponent<TMPro.TextMeshPro>().text = target.armor + " ~ " + target.armorBlock * 100 + "%";

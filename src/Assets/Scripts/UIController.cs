@@ -61,7 +61,7 @@ public class UIController : MonoBehaviour
         if (tank.isPlayer == true)
         {
             tank.healthText.GetComponent<TextMeshProUGUI>().text = tank.healthCurrent + "/" + tank.healthMax;
-            tank.healthBar.transform.localPosition = new Vector3(-284.5f + Mathf.Clamp((284.5f * ((float)tank.healthCurrent / (float)tank.healthMax)), 0f, 284.5f), 0f, 0f);
+            tank.healthBar.transform.localPosition = new Vector3(-284.5f + Mathf.Clamp((284.5f * ((float)tank.healthCurrent / tank.healthMax)), 0f, 284.5f), 0f, 0f);
 
             tank.armorText.GetComponent<TextMeshProUGUI>().text = tank.armor + " ~ " + Mathf.RoundToInt(tank.armorBlock * 100f) + "%";
             if (tank.armor == 0 || tank.armorBlock == 0f)
@@ -73,7 +73,7 @@ public class UIController : MonoBehaviour
                 tank.armorBar.GetComponent<Image>().enabled = true;
             }
 
-            tank.speedText.GetComponent<TextMeshProUGUI>().text = System.Math.Round(tank.velocity * 1f) + " / " + System.Math.Ceiling(tank.maxSpeed * 1f) + "tm";
+            tank.speedText.GetComponent<TextMeshProUGUI>().text = System.Math.Round(tank.velocity) + " / " + System.Math.Ceiling(tank.maxSpeed) + "tm";
             tank.speedometerBar.transform.localPosition = new Vector3(0f, Mathf.Clamp(-381f + (381f * tank.velocity / tank.maxSpeed), -381f, 0f), 0f);
             tank.speedometerLimit.transform.localPosition = new Vector3(0f, Mathf.Clamp(381f + (-381f * tank.velocity / tank.maxSpeed), 0f, 381f), 0f);
 
@@ -140,7 +140,7 @@ public class UIController : MonoBehaviour
             if (tank.isDead == false)
             {
                 tank.healthDisplayText.GetComponent<TextMeshPro>().text = tank.healthCurrent + "/" + tank.healthMax;
-                tank.healthDisplayBar.transform.localPosition = new Vector3(5f - Mathf.Clamp((5f * ((float)tank.healthCurrent / (float)tank.healthMax)), 0f, 5f), 0f, 0f);
+                tank.healthDisplayBar.transform.localPosition = new Vector3(5f - Mathf.Clamp((5f * ((float)tank.healthCurrent / tank.healthMax)), 0f, 5f), 0f, 0f);
 
                 tank.armorDisplayText.GetComponent<TextMeshPro>().text = tank.armor + " ~ " + Mathf.RoundToInt(tank.armorBlock * 100f) + "%";
                 if (tank.armor == 0 || tank.armorBlock == 0f)

@@ -237,11 +237,11 @@ public class Deaths : MonoBehaviour
 
                 if(Mathf.RoundToInt(damageDealt) >= 0)
                 {
-                    dmgNum.GetComponent<DamageNumber>().damage = Mathf.RoundToInt(Mathf.RoundToInt(damageDealt));
+                    dmgNum.GetComponent<DamageNumber>().damage = Mathf.RoundToInt(damageDealt);
                 }
                 else
                 {
-                    dmgNum.GetComponent<DamageNumber>().damage = -Mathf.RoundToInt(Mathf.RoundToInt(damageDealt));
+                    dmgNum.GetComponent<DamageNumber>().damage = -Mathf.RoundToInt(damageDealt);
                     dmgNum.GetComponent<TextMeshPro>().color = Color.green;
                 }
 
@@ -398,7 +398,7 @@ public class Deaths : MonoBehaviour
                 tank.barrelObject.AddComponent<CollisionSounds>();
                 tank.barrelObject.GetComponent<CollisionSounds>().audioController = Instantiate(GameControl.gc.audioController, tank.barrelObject.transform).GetComponent<AudioController>();
                 tank.barrelObject.AddComponent<Rigidbody>();
-                tank.barrelObject.GetComponent<Rigidbody>().AddRelativeForce(tank.barrelObject.transform.worldToLocalMatrix.MultiplyVector(transform.forward) * (float)Random.Range(15, 25), ForceMode.Impulse);
+                tank.barrelObject.GetComponent<Rigidbody>().AddRelativeForce(tank.barrelObject.transform.worldToLocalMatrix.MultiplyVector(transform.forward) * Random.Range(15, 25), ForceMode.Impulse);
                 tank.barrelObject.GetComponent<Rigidbody>().mass = 100;
                 GameObject smoke = Instantiate(tank.smokeTrail, tank.barrelObject.transform, false);
                 smoke.GetComponent<ParticleSystem>().Play();
@@ -416,9 +416,9 @@ public class Deaths : MonoBehaviour
 
                 tank.turretObject.transform.localEulerAngles = new Vector3(Random.Range(-5, 5), Random.Range(-5, 5), Random.Range(-5, 5));
 
-                tank.turretObject.GetComponent<Rigidbody>().AddRelativeForce(tank.turretObject.transform.up * (float)Random.Range(10, 20), ForceMode.Impulse);
-                tank.turretObject.GetComponent<Rigidbody>().AddRelativeTorque(tank.turretObject.transform.up * (float)Random.Range(-15, 15), ForceMode.Impulse);
-                tank.turretObject.GetComponent<Rigidbody>().AddRelativeTorque(tank.turretObject.transform.right * (float)Random.Range(-15, 15), ForceMode.Impulse);
+                tank.turretObject.GetComponent<Rigidbody>().AddRelativeForce(tank.turretObject.transform.up * Random.Range(10, 20), ForceMode.Impulse);
+                tank.turretObject.GetComponent<Rigidbody>().AddRelativeTorque(tank.turretObject.transform.up * Random.Range(-15, 15), ForceMode.Impulse);
+                tank.turretObject.GetComponent<Rigidbody>().AddRelativeTorque(tank.turretObject.transform.right * Random.Range(-15, 15), ForceMode.Impulse);
 
                 if(tank.turret == GameControl.TurretParts.mounted)
                 {
@@ -435,7 +435,7 @@ public class Deaths : MonoBehaviour
             tank.barrelObject.AddComponent<CollisionSounds>();
             tank.barrelObject.GetComponent<CollisionSounds>().audioController = Instantiate(GameControl.gc.audioController, tank.barrelObject.transform).GetComponent<AudioController>();
             tank.barrelObject.AddComponent<Rigidbody>();
-            tank.barrelObject.GetComponent<Rigidbody>().AddRelativeForce(tank.barrelObject.transform.worldToLocalMatrix.MultiplyVector(transform.forward) * (float)Random.Range(15, 25), ForceMode.Impulse);
+            tank.barrelObject.GetComponent<Rigidbody>().AddRelativeForce(tank.barrelObject.transform.worldToLocalMatrix.MultiplyVector(transform.forward) * Random.Range(15, 25), ForceMode.Impulse);
             tank.barrelObject.GetComponent<Rigidbody>().mass = 100;
             GameObject smoke = Instantiate(tank.smokeTrail, tank.barrelObject.transform, false);
             smoke.GetComponent<ParticleSystem>().Play();
@@ -474,7 +474,7 @@ public class Deaths : MonoBehaviour
                     }
 
                     part.GetComponent<Rigidbody>().AddExplosionForce(
-                        (float)Random.Range(10, 25),
+                        Random.Range(10, 25),
                         tank.transform.position,
                         3.0f,
                         0.0f,
@@ -512,7 +512,7 @@ public class Deaths : MonoBehaviour
                     }
 
                     part.GetComponent<Rigidbody>().AddExplosionForce(
-                        (float)Random.Range(25, 50),
+                        Random.Range(25, 50),
                         tank.transform.position,
                         3.0f,
                         0.0f,
