@@ -12,16 +12,16 @@ public class GameControl : MonoBehaviour
 
 	private void Awake()
     {
-        if (GameControl.gc == null)
+        if (gc == null)
         {
-            GameControl.gc = this;
+            gc = this;
         }
         else
         {
-            UnityEngine.Object.Destroy(base.gameObject);
+            Destroy(gameObject);
             return;
         }
-        UnityEngine.Object.DontDestroyOnLoad(base.gameObject);
+        DontDestroyOnLoad(gameObject);
 
 		forward = (KeyCode)Enum.Parse(typeof(KeyCode), PlayerPrefs.GetString("forwardKey", "W"));
         backward = (KeyCode)Enum.Parse(typeof(KeyCode), PlayerPrefs.GetString("backwardKey", "S"));
@@ -73,7 +73,7 @@ public class GameControl : MonoBehaviour
             rot = new Vector3(rot.x, UnityEngine.Random.Range(-180, 180), rot.z);
         }
 
-        Initialization component = (Instantiate(tankPrefab, pos, Quaternion.Euler(rot), null)).GetComponent<Initialization>();
+        Initialization component = Instantiate(tankPrefab, pos, Quaternion.Euler(rot), null).GetComponent<Initialization>();
 
         component.isPlayer = false;
         component.isFriendly = friendly;
@@ -121,7 +121,7 @@ public class GameControl : MonoBehaviour
             rot = new Vector3(rot.x, UnityEngine.Random.Range(-180, 180), rot.z);
         }
 
-        Initialization component = (Instantiate(turretPrefab, pos, Quaternion.Euler(rot), null)).GetComponent<Initialization>();
+        Initialization component = Instantiate(turretPrefab, pos, Quaternion.Euler(rot), null).GetComponent<Initialization>();
 
         component.isPlayer = false;
         component.GetComponent<AIHandler>().isAI = true;
@@ -151,7 +151,7 @@ public class GameControl : MonoBehaviour
             rot = new Vector3(rot.x, UnityEngine.Random.Range(-180, 180), rot.z);
         }
 
-        DispenserHandler component = (Instantiate(healthDispenser, pos, Quaternion.Euler(rot), null)).GetComponent<DispenserHandler>();
+        DispenserHandler component = Instantiate(healthDispenser, pos, Quaternion.Euler(rot), null).GetComponent<DispenserHandler>();
 
         component.healthCurrent = health;
         component.healthMax = health;
@@ -188,21 +188,21 @@ public class GameControl : MonoBehaviour
 
         if (crateType == CrateHandler.CrateType.Wooden)
         {
-            CrateHandler component = (Instantiate(woodenCrate, pos, Quaternion.Euler(rot), null)).GetComponent<CrateHandler>();
+            CrateHandler component = Instantiate(woodenCrate, pos, Quaternion.Euler(rot), null).GetComponent<CrateHandler>();
             component.modifier = mod;
             component.name = "Wooden Crate";
             supplyCrateList.Add(component);
         }
         else if (crateType == CrateHandler.CrateType.Reinforced)
         {
-            CrateHandler component = (Instantiate(reinforcedCrate, pos, Quaternion.Euler(rot), null)).GetComponent<CrateHandler>();
+            CrateHandler component = Instantiate(reinforcedCrate, pos, Quaternion.Euler(rot), null).GetComponent<CrateHandler>();
             component.modifier = mod;
             component.name = "Reinforced Crate";
             supplyCrateList.Add(component);
         }
         else if (crateType == CrateHandler.CrateType.Enchanted)
         {
-            CrateHandler component = (Instantiate(enchantedCrate, pos, Quaternion.Euler(rot), null)).GetComponent<CrateHandler>();
+            CrateHandler component = Instantiate(enchantedCrate, pos, Quaternion.Euler(rot), null).GetComponent<CrateHandler>();
             component.modifier = mod;
             component.name = "Enchanted Crate";
             supplyCrateList.Add(component);
@@ -1361,7 +1361,7 @@ public class GameControl : MonoBehaviour
         turnRateT += 0;
         tank.totalMass += 100;
 
-        GameObject refObj = gc.tankPrefab.GetComponent<Initialization>().gameObject;
+        GameObject refObj = gc.tankPrefab;
 
         float originalHP = refObj.GetComponent<Initialization>().healthMax;
         float originalArmor = refObj.GetComponent<Initialization>().armorBlock;

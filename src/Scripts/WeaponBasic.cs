@@ -219,7 +219,7 @@ public class WeaponBasic : MonoBehaviour
                 Light fx = newExplosion.GetComponent<Light>();
                 fx.intensity = 3f;
                 fx.range = explosionSize * 10;
-                fx.color = UnityEngine.Color.Lerp(UnityEngine.Color.yellow, UnityEngine.Color.red, .5f);
+                fx.color = Color.Lerp(Color.yellow, Color.red, .5f);
 
                 foreach (Collider hit in Physics.OverlapSphere(transform.position, (explosionSize + randomExplosionSize) / 2).OrderBy(hit => Vector3.Distance(transform.position, hit.transform.position)).ToArray())
                 {

@@ -86,8 +86,8 @@ public class UIControl : MonoBehaviour
                 menuPosition = targetMenuPosition;
                 return;
             }
-            transform.position = (Vector3.MoveTowards(transform.position, cameraPositions[(int)targetMenuPosition].position, distanceDif * Time.deltaTime));
-            transform.rotation = (Quaternion.RotateTowards(transform.rotation, cameraPositions[(int)targetMenuPosition].rotation, rotationDif * Time.deltaTime));
+            transform.position = Vector3.MoveTowards(transform.position, cameraPositions[(int)targetMenuPosition].position, distanceDif * Time.deltaTime);
+            transform.rotation = Quaternion.RotateTowards(transform.rotation, cameraPositions[(int)targetMenuPosition].rotation, rotationDif * Time.deltaTime);
         }
     }
 

@@ -118,7 +118,7 @@ public class UIController : MonoBehaviour
                 {
                     tank.aimTurretDirection.transform.eulerAngles = new Vector3(0f, 0f, tank.phantomCamera.transform.eulerAngles.y - tank.turretObject.transform.eulerAngles.y);
                 }
-                tank.aimChasseDirection.transform.eulerAngles = new Vector3(0f, 0f, tank.phantomCamera.transform.eulerAngles.y - transform.root.transform.eulerAngles.y);
+                tank.aimChasseDirection.transform.eulerAngles = new Vector3(0f, 0f, tank.phantomCamera.transform.eulerAngles.y - transform.root.eulerAngles.y);
                 tank.aimForwardDirection.transform.rotation = tank.aimChasseDirection.transform.rotation;
             }
 
