@@ -3,9 +3,9 @@ using UnityEngine;
 public class SupplyCrateSpawnPoint : MonoBehaviour
 {
     public bool spawnCrate, hasSpawned;
-    [Range(0f, 1f)] public float woodenWeight = 0.33333334f;
-    [Range(0f, 1f)] public float reinforcedWeight = 0.33333334f;
-    [Range(0f, 1f)] public float enchantedWeight = 0.33333334f;
+    [Range(0f, 1f)] public float woodenWeight = 1f / 3f;
+    [Range(0f, 1f)] public float reinforcedWeight = 1f / 3f;
+    [Range(0f, 1f)] public float enchantedWeight = 1f / 3f;
     private CrateHandler.CrateType crateType;
 
     public void ChooseType()

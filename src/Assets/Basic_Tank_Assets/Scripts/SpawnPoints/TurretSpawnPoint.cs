@@ -4,12 +4,12 @@ public class TurretSpawnPoint : MonoBehaviour
 {
     public bool spawnTurret, isFriendly, hasSpawned; // Set isFriendly to spawn a turret with a blue paint job for the player to run into
     [Header("Turret Weights")]
-    [Range(0f, 1f)] public float basicWeight = 0.16666667f;
-    [Range(0f, 1f)] public float sniperWeight = 0.16666667f;
-    [Range(0f, 1f)] public float heavyWeight = 0.16666667f;
-    [Range(0f, 1f)] public float closeWeight = 0.16666667f;
-    [Range(0f, 1f)] public float supportWeight = 0.16666667f;
-    [Range(0f, 1f)] public float spotterWeight = 0.16666667f;
+    [Range(0f, 1f)] public float basicWeight = 1f / 6f;
+    [Range(0f, 1f)] public float sniperWeight = 1f / 6f;
+    [Range(0f, 1f)] public float heavyWeight = 1f / 6f;
+    [Range(0f, 1f)] public float closeWeight = 1f / 6f;
+    [Range(0f, 1f)] public float supportWeight = 1f / 6f;
+    [Range(0f, 1f)] public float spotterWeight = 1f / 6f;
     private AIHandler.TurretType turretType;
     [Header("Optional")]
     public HealthDispenserSpawnPoint healthDispenser;
