@@ -461,6 +461,13 @@ namespace TankMania.Tests
             Assert.False(ambience.IsPlaying("tot_ding"));
             ambience.StopSound("forest");
             Assert.False(ambience.IsPlaying("forest"));
+
+            var log = new System.Collections.Generic.List<string>();
+            Engine.Log = log.Add;
+            ambience.PlaySound("no_such_sound");
+            ambience.ChangePitch("no_such_sound", 2);
+            ambience.StopSound("no_such_sound");
+            Assert.Equal(3, log.Count(l => l.StartsWith("[warning] Sound name 'no_such_sound' not found")));
         }
     }
 }

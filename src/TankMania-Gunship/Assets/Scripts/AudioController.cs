@@ -57,16 +57,16 @@ public class AudioController : MonoBehaviour
 
     public void PlaySound(string sound, bool randomPitch = true)
     {
+        if (sounds.All(s => s.name != sound))
+        {
+            Debug.LogWarning("Sound name '" + sound + "' not found when trying to start it");
+            return;
+        }
+
         foreach (Sound s in sounds)
         {
             if (s.name == sound)
             {
-                if (s == null)
-                {
-                    Debug.LogWarning("Sound name '" + sound + "' not found when trying to start it");
-                    return;
-                }
-
                 s.source.Play();
 
                 if (randomPitch)
@@ -94,16 +94,16 @@ public class AudioController : MonoBehaviour
 
     public void ChangePitch(string name, float pitch)
     {
+        if (sounds.All(s => s.name != name))
+        {
+            Debug.LogWarning("Sound name '" + name + "' not found when trying to change its pitch");
+            return;
+        }
+
         foreach (Sound s in sounds)
         {
             if (s.name == name)
             {
-                if (s == null)
-                {
-                    Debug.LogWarning("Sound name '" + name + "' not found when trying to change its pitch");
-                    return;
-                }
-
                 s.source.pitch = pitch;
             }
         }
@@ -111,16 +111,16 @@ public class AudioController : MonoBehaviour
 
     public void StopSound(string sound)
     {
+        if (sounds.All(s => s.name != sound))
+        {
+            Debug.LogWarning("Sound name '" + sound + "' not found when trying to stop it");
+            return;
+        }
+
         foreach (Sound s in sounds)
         {
             if (s.name == sound)
             {
-                if (s == null)
-                {
-                    Debug.LogWarning("Sound name '" + sound + "' not found when trying to stop it");
-                    return;
-                }
-
                 s.source.Stop();
                 if (playingSounds.Contains(s))
                 {
