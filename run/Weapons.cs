@@ -40,7 +40,7 @@ namespace TankMania.Run
 
             void Player(GameObject g) => Engine.RegisterResource("Weapons", g);
             Player(Weapon("[001-1-] Shell", "Cannon", w => { w.description = "A plain shell."; w.damageRange = 10; }));
-            Player(Weapon("[001-2-] Bouncer", "Bouncer", w => { w.description = "Bounces twice, then explodes."; w.xpRequired = 100; w.damage = 25; w.onHitBounce = true; w.explodeOnBounce = true; w.bounceNumber = 2; w.bounceDamageBoost = 5; w.GetComponent<Collider>().sharedMaterial = new PhysicMaterial { name = "Bouncy", bounciness = 0.7f }; }));
+            Player(Weapon("[001-2-] Bouncer", "Bouncer", w => { w.description = "Explodes where it hits, bounces and explodes again, twice."; w.xpRequired = 100; w.damage = 25; w.onHitBounce = true; w.explodeOnBounce = true; w.bounceNumber = 2; w.bounceDamageBoost = 5; w.GetComponent<Collider>().sharedMaterial = new PhysicMaterial { name = "Bouncy", bounciness = 0.7f }; }));
             Player(Weapon("[001-3-] Cluster", "Cluster", w => { w.description = "Splits into four bomblets."; w.xpRequired = 250; w.onExplodeSplit = true; w.splitNumber = 4; w.splitObjects = new List<GameObject> { bomblet }; }));
             Player(Weapon("[001-4-] Sticky Bomb", "Sticky Bomb", w => { w.description = "Sticks, then goes off two seconds later."; w.xpRequired = 500; w.damage = 80; w.canExplode = false; w.onHitStick = true; w.lifeTime = 2; w.startLifeTimeOnStick = true; }));
             Player(Weapon("[001-5-] Artillery Flare", "Artillery Flare", w =>

@@ -471,10 +471,7 @@ public class GameControl : MonoBehaviour
             {
                 rawDmg += (wepRef.damage + wepRef.damageRange * calcMod);
                 //bounce boost
-                for (int x = 0; x <= wepRef.bounceNumber; x++)
-                {
-                    rawDmg += x * wepRef.bounceDamageBoost;
-                }
+                rawDmg += (i + 1) * wepRef.bounceDamageBoost;
             }
         }
 

@@ -129,6 +129,9 @@ namespace TankMania.Tests
 
             Do("wait 0.1");
             Assert.False(info.gameObject.activeSelf);
+
+            Do("rclick Bouncer");
+            Assert.StartsWith("Damage Range:\n90-90", info.weaponStats.text);
         }
 
         [Fact]

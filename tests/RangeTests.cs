@@ -247,9 +247,9 @@ namespace TankMania.Tests
             Initialization target = TargetAhead(25);
             Do("wait 5");
             Fire("[001-2-]");
-            Do("wait 0.4");
             WeaponBasic bouncer = Find<WeaponBasic>();
-            Assert.True(bouncer.bounceNumber < 2 && bouncer.damage > 25);
+            for (int i = 0; i < 60 && bouncer.bounceNumber == 2; i++) Do("wait 0.01");
+            Assert.True(bouncer.damage > 25 && target.healthCurrent < 1000);
             Do("wait 8");
 
             Fire("[001-4-]");

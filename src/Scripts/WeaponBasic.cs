@@ -173,7 +173,7 @@ public class WeaponBasic : MonoBehaviour
     {
         if (!exploded)
         {
-            if (onHitBounce && bounceNumber > 0)
+            if (onHitBounce && bounceNumber > 0 && !explodeOnBounce)
             {
                 bounceNumber--;
                 damage += bounceDamageBoost;
