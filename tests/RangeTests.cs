@@ -268,6 +268,37 @@ namespace TankMania.Tests
             Assert.NotEqual(new Vector3(0, 3, 25), target.transform.position);
         }
 
+        WeaponBasic Shot(string weapon, Vector3 position)
+        {
+            var shot = Object.Instantiate(GameControl.gc.WeaponList[GameControl.FindWeaponNumber(weapon)], position, Quaternion.identity).GetComponent<WeaponBasic>();
+            shot.parentTank = tank.gameObject;
+            shot.parentInit = tank;
+            return shot;
+        }
+
+        [Fact]
+        public void ShotsFindTheirTargetsAndExplodeOnceNearOne()
+        {
+            GameControl.gc.SpawnTank(new Vector3(10, 0, 40), Vector3.zero, false, 11111);
+            Initialization target = TargetAhead(25);
+            Fire("[002-1-]", 0.5f);
+            WeaponBasic seeker = Find<WeaponBasic>();
+            Do("wait 0.1");
+            Assert.Equal((Spawned("Tank").gameObject, 3), (seeker.trackingTarget, seeker.targetType));
+
+            WeaponBasic skyfall = Shot("[002-5-]", new Vector3(0, 10, 25));
+            Do("wait 0.07");
+            Assert.False(skyfall.canHitWithoutY);
+
+            WeaponBasic mine = Shot("[002-2-]", new Vector3(10, 2.5f, 38));
+            mine.canExplode = false;
+            Explosion[] AtMine() => Object.FindObjectsOfType<Explosion>().Where(e => Vector3.Distance(e.transform.position, mine.transform.position) < 0.1f).ToArray();
+            for (int i = 0; i < 30 && AtMine().Length == 0; i++) Do("wait 0.01");
+            Assert.Single(AtMine());
+            Do("wait 0.05");
+            Assert.Equal(new[] { 2, 3 }, mine.splitObjectCounts);
+        }
+
         [Fact]
         public void ArmorBlocksAndWearsAndDamageNumbersRise()
         {

@@ -383,7 +383,7 @@ public class WeaponBasic : MonoBehaviour
         {
             for (int x = 0; x < gameObjects.ToArray().Length; x++) //Spawn projectile stored in list at the segment corresponding to splitObjectCounts
             {
-                while (splitObjectCounts[x] > 0)
+                for (int n = splitObjectCounts[x]; n > 0; n--)
                 {
                     GameObject spawned = Instantiate(gameObjects[x], null);
                     spawned.GetComponent<WeaponBasic>().parentTank = parentTank;
@@ -400,8 +400,6 @@ public class WeaponBasic : MonoBehaviour
                     spawned.transform.GetComponent<Rigidbody>().AddForce(spawned.transform.forward * (spawned.GetComponent<WeaponBasic>().speed * newMPH), ForceMode.VelocityChange);
 
                     waitSplit = false;
-
-                    splitObjectCounts[x]--;
                 }
             }
         }
@@ -477,9 +475,9 @@ public class WeaponBasic : MonoBehaviour
                 {
                     if (tank != null)
                     {
-                        if (Physics.Raycast(transform.position, (tank.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform.name == "Tank")
+                        if (Physics.Raycast(transform.position, (tank.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform == tank.transform)
                         {
-                            if (tank.isFriendly != parentInit.isFriendly)
+                            if (tank.isFriendly != parentInit.isFriendly && tank.isPlayer)
                             {
                                 if (!tank.isDead)
                                 {
@@ -514,7 +512,7 @@ public class WeaponBasic : MonoBehaviour
                     {
                         if (tank != null)
                         {
-                            if (Physics.Raycast(transform.position, (tank.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform.name == "Tank")
+                            if (Physics.Raycast(transform.position, (tank.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform == tank.transform)
                             {
                                 if (tank.isFriendly != parentInit.isFriendly)
                                 {
@@ -552,7 +550,7 @@ public class WeaponBasic : MonoBehaviour
                     {
                         if (turret != null)
                         {
-                            if (Physics.Raycast(transform.position, (turret.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform.name == "Turret")
+                            if (Physics.Raycast(transform.position, (turret.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform == turret.transform)
                             {
                                 if (turret.isFriendly != parentInit.isFriendly)
                                 {
@@ -590,7 +588,7 @@ public class WeaponBasic : MonoBehaviour
                     {
                         if (dispenser != null)
                         {
-                            if (Physics.Raycast(transform.position, (dispenser.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform.name == "Health Dispenser")
+                            if (Physics.Raycast(transform.position, (dispenser.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform == dispenser.transform)
                             {
                                 if (dispenser.isFriendly != parentInit.isFriendly)
                                 {
@@ -628,7 +626,7 @@ public class WeaponBasic : MonoBehaviour
                     {
                         if (rangeTarget != null)
                         {
-                            if (Physics.Raycast(transform.position, (rangeTarget.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform.name == "Target")
+                            if (Physics.Raycast(transform.position, (rangeTarget.transform.position - transform.position).normalized, out RaycastHit hit, trackingRange) && hit.transform == rangeTarget.transform)
                             {
                                 if (rangeTarget.health > 0)
                                 {
@@ -730,6 +728,7 @@ public class WeaponBasic : MonoBehaviour
                             bounceNumber = 0;
                             onHitBounce = false;
                             Explode();
+                            break;
                         }
                     }
                     else if (h.transform.root.name == "Health Dispenser")
@@ -739,6 +738,7 @@ public class WeaponBasic : MonoBehaviour
                             bounceNumber = 0;
                             onHitBounce = false;
                             Explode();
+                            break;
                         }
                     }
                 }
@@ -747,7 +747,7 @@ public class WeaponBasic : MonoBehaviour
 
         if (hitWithoutYAxis && canHitWithoutY && safetyFuseReady)
         {
-            if (Physics.Raycast(transform.position, new Vector3(0, -1), out hitWithoutYHit, float.PositiveInfinity, ~LayerMask.NameToLayer("Tank")) || Physics.Raycast(transform.position, new Vector3(0, 1), out hitWithoutYHit, float.PositiveInfinity, ~LayerMask.NameToLayer("Tank")))
+            if (Physics.Raycast(transform.position, new Vector3(0, -1), out hitWithoutYHit, float.PositiveInfinity, ~(1 << LayerMask.NameToLayer("Tank"))) || Physics.Raycast(transform.position, new Vector3(0, 1), out hitWithoutYHit, float.PositiveInfinity, ~(1 << LayerMask.NameToLayer("Tank"))))
             {
                 if (hitWithoutYHit.transform.root.name == "Tank" || hitWithoutYHit.transform.root.name == "Turret")
                 {
