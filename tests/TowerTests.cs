@@ -111,6 +111,11 @@ namespace TankMania.Tests
             Assert.Equal(2, ai.targetType);
             Assert.Equal("Tank", ai.targetTank.name);
             Assert.False(ai.targetTank.GetComponent<Initialization>().isPlayer);
+
+            player.transform.position = new Vector3(0, 1.3f, -110);
+            ai.targetTank.transform.position = new Vector3(0, 1.3f, -85);
+            Do("wait 0.2");
+            Assert.Equal(2, ai.targetType);
         }
 
         [Fact]
@@ -129,6 +134,12 @@ namespace TankMania.Tests
             player.transform.position = new Vector3(0, 1.3f, -110);
             Do("wait 1.5");
             Assert.Equal(friendly.maxHealthPool, friendly.healthPool);
+
+            GameControl.gc.SpawnTank(friendly.transform.position + new Vector3(5, 0, 0), Vector3.zero, false, 11111);
+            player.transform.position = friendly.transform.position + new Vector3(10, 0.5f, 0);
+            player.healthCurrent = 400;
+            Do("wait 1.5");
+            Assert.Equal(400, player.healthCurrent);
 
             GameControl.gc.SpawnHealthDispenser(new Vector3(0, 0, -100), Vector3.zero, 50, 200, false);
             Do("wait 0.1");

@@ -130,7 +130,7 @@ public class DispenserHandler : MonoBehaviour
 
                     if (Physics.Raycast(transform.position, (script.transform.position - transform.position).normalized, out hit, rangeLimit))
                     {
-                        if(hit.transform.name == "Tank")
+                        if(hit.transform == script.transform)
                         {
                             // Player found
                             if (script.isPlayer)
@@ -191,7 +191,7 @@ public class DispenserHandler : MonoBehaviour
 
                         if (Physics.Raycast(transform.position, (script.transform.position - transform.position).normalized, out hit, rangeLimit))
                         {
-                            if (hit.transform.name == "Tank")
+                            if (hit.transform == script.transform)
                             {
                                 if (script.isFriendly == isFriendly)
                                 {
@@ -256,7 +256,7 @@ public class DispenserHandler : MonoBehaviour
 
                         if (Physics.Raycast(transform.position, (script.transform.position - transform.position).normalized, out hit, rangeLimit))
                         {
-                            if (hit.transform.name == "Turret")
+                            if (hit.transform == script.transform)
                             {
                                 if (script.isFriendly == isFriendly)
                                 {
@@ -321,7 +321,7 @@ public class DispenserHandler : MonoBehaviour
 
                         if (Physics.Raycast(transform.position, (script.transform.position - transform.position).normalized, out hit, rangeLimit))
                         {
-                            if (hit.transform.name == "Health Dispenser")
+                            if (hit.transform == script.transform)
                             {
                                 if (script.isFriendly == isFriendly)
                                 {

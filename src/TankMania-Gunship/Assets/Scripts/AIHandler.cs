@@ -167,7 +167,7 @@ public class AIHandler : MonoBehaviour
                     if (t.isDead == false)
                     {
                         RaycastHit rcHit;
-                        if (Physics.Raycast(transform.position + (t.transform.position - transform.position).normalized * barrelOffset, (t.transform.position - transform.position).normalized, out rcHit, range) && rcHit.transform.name == "Tank")
+                        if (Physics.Raycast(transform.position + (t.transform.position - transform.position).normalized * barrelOffset, (t.transform.position - transform.position).normalized, out rcHit, range) && rcHit.transform == t.transform)
                         {
                             if (t.isPlayer == true && tank.isFriendly != t.isPlayer && t.isDead == false)
                             {
@@ -201,7 +201,7 @@ public class AIHandler : MonoBehaviour
                         if (t.isDead == false)
                         {
                             RaycastHit rcHit;
-                            if (Physics.Raycast(transform.position + (t.transform.position - transform.position).normalized * barrelOffset, (t.transform.position - transform.position).normalized, out rcHit, range) && rcHit.transform.name == "Tank")
+                            if (Physics.Raycast(transform.position + (t.transform.position - transform.position).normalized * barrelOffset, (t.transform.position - transform.position).normalized, out rcHit, range) && rcHit.transform == t.transform)
                             {
                                 if (t.isFriendly != tank.isFriendly)
                                 {
@@ -246,7 +246,7 @@ public class AIHandler : MonoBehaviour
                         if (t.isDead == false)
                         {
                             RaycastHit rcHit;
-                            if (Physics.Raycast(transform.position + (t.transform.position - transform.position).normalized * barrelOffset, (t.transform.position - transform.position).normalized, out rcHit, range) && rcHit.transform.name == "Turret")
+                            if (Physics.Raycast(transform.position + (t.transform.position - transform.position).normalized * barrelOffset, (t.transform.position - transform.position).normalized, out rcHit, range) && rcHit.transform == t.transform)
                             {
                                 if (t.isFriendly != tank.isFriendly)
                                 {
@@ -290,7 +290,7 @@ public class AIHandler : MonoBehaviour
                         if (d.isDead == false)
                         {
                             RaycastHit rcHit;
-                            if (Physics.Raycast(transform.position + (d.transform.position - transform.position).normalized * barrelOffset, (d.transform.position - transform.position).normalized, out rcHit, range) && rcHit.transform.name == "Health Dispenser")
+                            if (Physics.Raycast(transform.position + (d.transform.position - transform.position).normalized * barrelOffset, (d.transform.position - transform.position).normalized, out rcHit, range) && rcHit.transform == d.transform)
                             {
                                 if (d.isFriendly != tank.isFriendly)
                                 {
