@@ -393,7 +393,7 @@ public class DispenserHandler : MonoBehaviour
             healthLiquid.transform.localPosition = new Vector3(0, -0.852f + (0.875f * (healthPool / maxHealthPool)), 0);
 
             // Make sure target is alive and is in range
-            if(targetTank != null && Vector3.Distance(targetTank.transform.position, transform.position) <= rangeLimit && Mathf.Abs(targetRotatation.transform.eulerAngles.y - transform.eulerAngles.y) <= 5)
+            if(targetTank != null && Vector3.Distance(targetTank.transform.position, transform.position) <= rangeLimit && Mathf.Abs(Mathf.DeltaAngle(targetRotatation.transform.eulerAngles.y, transform.eulerAngles.y)) <= 5)
             {
                 if(healthPool >= 1)
                 {

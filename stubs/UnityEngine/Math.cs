@@ -235,6 +235,7 @@ namespace UnityEngine
         public static float Log(float f, float b) => (float)Math.Log(f, b);
         public static float Log10(float f) => (float)Math.Log10(f);
         public static float Repeat(float t, float length) => Clamp(t - (float)Math.Floor(t / length) * length, 0, length);
+        public static float DeltaAngle(float current, float target) => Repeat(target - current + 180, 360) - 180;
     }
 
     [Serializable]

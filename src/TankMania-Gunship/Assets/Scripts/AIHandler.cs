@@ -336,7 +336,7 @@ public class AIHandler : MonoBehaviour
                 targetRotation.transform.LookAt(predictedPosition);
 
                 tank.barrelObject.transform.rotation = Quaternion.RotateTowards(tank.barrelObject.transform.rotation, Quaternion.Euler(targetRotation.transform.eulerAngles.x, targetRotation.transform.eulerAngles.y, 0f), barrelRotation * Time.deltaTime);
-                if (canShoot == true && Mathf.Abs(tank.barrelObject.transform.eulerAngles.y - targetRotation.transform.eulerAngles.y) <= 1f)
+                if (canShoot == true && Mathf.Abs(Mathf.DeltaAngle(tank.barrelObject.transform.eulerAngles.y, targetRotation.transform.eulerAngles.y)) <= 1f)
                 {
                     GetComponent<Shooting>().fireNow = true;
                     canShoot = false;
