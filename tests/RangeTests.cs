@@ -162,7 +162,9 @@ namespace TankMania.Tests
         public void HoldingChargesAndReleasingFiresWithRecoilThenReloads()
         {
             tank.GetComponent<Shooting>().weapon = 0;
+            GameControl.gc.WeaponList[0].GetComponent<WeaponBasic>().volleyDelay = 1;
             Do("wait 5", "mouse 0 0.5");
+            Assert.False(tank.isCurrentlyShooting);
             Assert.True(tank.reloadTime > 4.5f);
             Assert.True(tank.GetComponent<Rigidbody>().velocity.z < 0);
             Assert.Equal(20, tank.smokeBurst.emitted);

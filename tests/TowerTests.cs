@@ -67,11 +67,12 @@ namespace TankMania.Tests
             Assert.Equal(15, inventory.WeaponCount[shell]);
             inventory.WeaponCount[shell] = 1;
             inventory.WeaponCount[seeker] = 2;
+            inventory.WeaponCount[GameControl.FindWeaponNumber("[002-5-]")] = 1;
             shooting.weapon = shell;
             player.shotsUntilResupply = 1;
             Do("wait 5", "look 0 -300", "mouse 0 0.5", "wait 0.1");
             Assert.Equal(seeker, shooting.weapon);
-            Assert.Equal(12, inventory.WeaponCount.Sum());
+            Assert.Equal(13, inventory.WeaponCount.Sum());
             Assert.Equal(10, player.shotsUntilResupply);
             Assert.Contains("[Ammunition] x" + inventory.WeaponCount[seeker], Show());
         }

@@ -65,6 +65,7 @@ public class Shooting : MonoBehaviour
                     {
                         weapon = i;
                         selectedNewWeapon = false;
+                        break;
                     }
                 }
             }
@@ -278,7 +279,7 @@ public class Shooting : MonoBehaviour
                 wepRef.power = power;
             }
 
-            if (j < volleyCount)
+            if (j < volleyCount - 1)
             {
                 yield return new WaitForSeconds(projectilePhysical.GetComponent<WeaponBasic>().volleyDelay);
             }
