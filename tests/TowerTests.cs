@@ -24,12 +24,15 @@ namespace TankMania.Tests
         public void ClearingAFloorOpensTheExitAndDrivingOutStartsTheNext()
         {
             Assert.Empty(Turrets());
-            Do("edit \"Tower Of Turrets Control\" TowerOfTurretsControl dispensers 1", "wait 5");
+            Do("edit \"Tower Of Turrets Control\" TowerOfTurretsControl dispensers 2", "edit \"Entrance Door L\" ElevatorDoor timeModifier 0.7", "wait 5");
             Assert.Equal(1, Turrets().Count(t => !t.isFriendly));
+            Assert.Equal(2, GameControl.gc.healthDispenserList.Count(d => !d.isFriendly));
             Assert.True(tower.entranceDoorL.open && !tower.exitDoorL.open);
             Assert.True(tower.roomPreset.turretSpawns.Single(s => s.hasSpawned).healthDispenser.hasSpawned);
-            Assert.Equal(new Vector3(-10, 0.8f, 120), GameControl.gc.healthDispenserList[1].transform.position);
+            Assert.Equal(new Vector3(-10, 0.8f, 120), GameControl.gc.healthDispenserList.Last().transform.position);
             Assert.True(tower.roomPreset.gameObject.activeSelf);
+            Do("wait 1.5");
+            Assert.Equal(-7.5f, tower.entranceDoorL.transform.position.x, 4);
 
             foreach (Initialization t in Turrets()) t.GetComponent<Deaths>().DamageTank(1000);
             Assert.Equal(1, Save.towerOfTurretsKills);

@@ -12,13 +12,15 @@ public class ElevatorDoor : MonoBehaviour
     {
         if(open == true && distanceTraveled < travelDistance)
         {
-            transform.position = transform.position + (travelDistance * Time.deltaTime * timeModifier * moveAxis);
-            distanceTraveled = distanceTraveled + (travelDistance * Time.deltaTime * timeModifier);
+            float step = Mathf.Min(travelDistance * Time.deltaTime * timeModifier, travelDistance - distanceTraveled);
+            transform.position = transform.position + (step * moveAxis);
+            distanceTraveled = distanceTraveled + step;
         }
         else if(open == false && distanceTraveled > 0)
         {
-            transform.position = transform.position - (travelDistance * Time.deltaTime * timeModifier * moveAxis);
-            distanceTraveled = distanceTraveled - (travelDistance * Time.deltaTime * timeModifier);
+            float step = Mathf.Min(travelDistance * Time.deltaTime * timeModifier, distanceTraveled);
+            transform.position = transform.position - (step * moveAxis);
+            distanceTraveled = distanceTraveled - step;
         }
     }
 }

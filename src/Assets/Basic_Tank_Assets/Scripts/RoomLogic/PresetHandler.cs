@@ -126,8 +126,8 @@ public class PresetHandler : MonoBehaviour
             }
             if (hasSpawned == false)
             {
-                // Just spawns a turret at the first spawnpoint if it can't find one
-                tSpawns[0].SpawnTurret(diffMod);
+                // Just spawns a dispenser at the first spawnpoint if it can't find one
+                tSpawns[0].healthDispenser.SpawnHealthDispenser(diffMod);
                 turretDispensers -= 1;
             }
         }
