@@ -49,7 +49,8 @@ public class CrateHandler : MonoBehaviour
 
         this.GetComponent<ParticleSystem>().Emit(50);
 
-        for (int i = 0; i < Random.Range(1, 4); i++)
+        int rewards = Random.Range(1, 4);
+        for (int i = 0; i < rewards; i++)
         {
             //Determine reward
             int r = Random.Range(1, 11);
