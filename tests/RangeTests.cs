@@ -189,9 +189,7 @@ namespace TankMania.Tests
             Initialization friend = Spawned("Tank");
             void ShellBetween()
             {
-                var shell = Object.Instantiate(GameControl.gc.WeaponList[0], new Vector3(0, 0.2f, 2.25f), Quaternion.identity).GetComponent<WeaponBasic>();
-                shell.parentTank = tank.gameObject;
-                shell.parentInit = tank;
+                WeaponBasic shell = Shot("[001-1-]", new Vector3(0, 0.2f, 2.25f));
                 shell.explosionSize = 6;
                 Do("wait 1");
             }
